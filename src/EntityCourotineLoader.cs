@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty MonoBehaviour; it carries no members of its own.
+/// </summary>
+internal class EntityCourotineLoader : MonoBehaviour
+{
+}
