@@ -9,9 +9,10 @@ public class CameraScript : MonoBehaviour
     internal const string FULL_BUILD = BUILD_VERSION + "." + MINOR_VERSION;
 
     /// <summary>
-    /// Server address the client connects to; builds sent to players must change this constant.
+    /// Server address the client connects to, for the game and the account server alike. The
+    /// environment variable SERVER_IP sets it; without it the players' server is used.
     /// </summary>
-    internal const string IP = "203.0.113.10";
+    internal static string IP = Environment.GetEnvironmentVariable("SERVER_IP") ?? "203.0.113.10";
 
     internal static string Username;
     internal static string Password;

@@ -209,7 +209,7 @@ public class CharacterSelectionHandler : MonoBehaviour
 
     private IEnumerator BuySlot()
     {
-        UnityWebRequest request = UnityWebRequest.Get("http://203.0.113.10:3000/account/purchaseCharSlot?username=" + UnityWebRequest.EscapeURL(CameraScript.Username ?? string.Empty) + "&password=" + UnityWebRequest.EscapeURL(CameraScript.Password ?? string.Empty));
+        UnityWebRequest request = UnityWebRequest.Get("http://" + CameraScript.IP + ":3000/account/purchaseCharSlot?username=" + UnityWebRequest.EscapeURL(CameraScript.Username ?? string.Empty) + "&password=" + UnityWebRequest.EscapeURL(CameraScript.Password ?? string.Empty));
         yield return request.SendWebRequest();
 
         if (request.isNetworkError || request.isHttpError)

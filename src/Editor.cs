@@ -670,7 +670,7 @@ internal class CustomTileBase : TileBase {
 
     internal float pixelsPerUnit = 32;
 
-    public override void GetTileData(Vector3Int position, UnityEngine.Tilemaps.ITilemap tilemap, ref TileData tileData) {
+    public override void GetTileData(Vector3Int position, UnityEngine.Tilemaps.ITilemap tilemap, ref UnityEngine.Tilemaps.TileData tileData) {
         // Tiles without a sprite fall back to the Sprites/Blank resource, tinted by color. Region
         // tiles rely on this.
         tileData.sprite = sprite != null ? Sprite.Create(sprite.texture, sprite.rect, new Vector2(.5f, .5f), pixelsPerUnit) : UnityEngine.Resources.Load<Sprite>("Sprites/Blank");

@@ -52,7 +52,7 @@ internal sealed class EntityPool
     /// <summary>
     /// Grows the pool by one object when it runs empty, so a lease always returns an object.
     /// </summary>
-    internal GameObject LeaseObject(bool hasLight)
+    internal GameObject LeaseObject(bool hasLight = false)
     {
         GameObject obj;
 

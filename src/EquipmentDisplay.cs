@@ -1,4 +1,3 @@
-using Assets.Scripts.UI.Options;
 using Networking;
 using System;
 using System.Linq;

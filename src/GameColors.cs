@@ -2,6 +2,7 @@ using UnityEngine;
 
 internal sealed class GameColors : MonoBehaviour {
     internal static Color GILGOR_PURPLE;
+    internal static Color ZENLENIX_PURPLE;
     internal static Color MINIMAP_SELF;
     internal static Color MINIMAP_OTHERPLAYER;
     internal static Color INVENTORY_HIGHLIGHT;
@@ -18,6 +19,8 @@ internal sealed class GameColors : MonoBehaviour {
     void Start() {
         if (!ColorUtility.TryParseHtmlString("#8900FF", out GILGOR_PURPLE))
             Debug.LogError("Error loading color 8900FF in GameColors.cs");
+        if (!ColorUtility.TryParseHtmlString("#6A0DAD", out ZENLENIX_PURPLE))
+            Debug.LogError("Error loading color 6A0DAD in GameColors.cs");
         if (!ColorUtility.TryParseHtmlString("#00F9FF", out MINIMAP_SELF))
             Debug.LogError("Error loading color 00F9FF in GameColors.cs");
         if (!ColorUtility.TryParseHtmlString("#007AFF", out MINIMAP_OTHERPLAYER))

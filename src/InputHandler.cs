@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Networking;
-using Assets;
 
 sealed class InputHandler
 {

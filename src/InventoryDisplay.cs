@@ -1,4 +1,3 @@
-using Assets;
 using Networking;
 using System;
 using System.Linq;

@@ -27,7 +27,7 @@ public class LoginHandler : MonoBehaviour {
     }
 
     internal IEnumerator SendLoginRequest(string username, string password, UnityAction onFailure) {
-        var request = UnityWebRequest.Get("http://203.0.113.10:3000/account/verify?username=" + Uri.EscapeDataString(username ?? string.Empty) + "&password=" + Uri.EscapeDataString(password ?? string.Empty));
+        var request = UnityWebRequest.Get("http://" + CameraScript.IP + ":3000/account/verify?username=" + Uri.EscapeDataString(username ?? string.Empty) + "&password=" + Uri.EscapeDataString(password ?? string.Empty));
 
         yield return request.SendWebRequest();
 

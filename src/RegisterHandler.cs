@@ -28,7 +28,7 @@ public class RegisterHandler : MonoBehaviour {
     }
 
     IEnumerator GetText() {
-        UnityWebRequest request = UnityWebRequest.Get("http://203.0.113.10:3000/account/register?username=" + UnityWebRequest.EscapeURL(UsernameField.text) +
+        UnityWebRequest request = UnityWebRequest.Get("http://" + CameraScript.IP + ":3000/account/register?username=" + UnityWebRequest.EscapeURL(UsernameField.text) +
                                                       "&password=" + Utils.GetHashSha256(PasswordField.text, UsernameField.text.ToUpperInvariant()));
         yield return request.SendWebRequest();
         if (request.isNetworkError || request.isHttpError) {

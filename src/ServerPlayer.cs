@@ -32,7 +32,7 @@ internal class ServerPlayer : Character, IDisposable, IContainer
         for (int i = 0; i < stat.Stats.Length; i++)
         {
             var value = stat.Stats[i].Value;
-            switch (stat.Stats[i].Key)
+            switch ((int)stat.Stats[i].Key)
             {
                 case (int)StatsType.Inventory:
                     Inventory = Item.Read(value, Manager.GameData);

@@ -1,7 +1,7 @@
 using System;
 using core.models;
 using Networking;
-using static core.models.JsonItem;
+using static JsonItem;
 
 namespace Networking
 {

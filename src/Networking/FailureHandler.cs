@@ -28,9 +28,9 @@ namespace Networking
         {
             canvas.SetActive(true);
             GameObject title = GameObject.Find("ErrorTitle");
-            title.GetComponent<Text>().text = "An Error Has Occurred...";
-            title.GetComponent<Text>().color = Color.red;
-            GameObject.Find("ErrorText").GetComponent<Text>().text = description;
+            title.GetComponent<UnityEngine.UI.Text>().text = "An Error Has Occurred...";
+            title.GetComponent<UnityEngine.UI.Text>().color = Color.red;
+            GameObject.Find("ErrorText").GetComponent<UnityEngine.UI.Text>().text = description;
         }
 
         protected override void HandlePacket(Failure packet,
@@ -45,10 +45,10 @@ namespace Networking
 
                 canvas.SetActive(true);
                 GameObject title = GameObject.Find("ErrorTitle");
-                title.GetComponent<Text>().text = info.title;
+                title.GetComponent<UnityEngine.UI.Text>().text = info.title;
                 if (ColorUtility.TryParseHtmlString("#" + info.titleColor.ToString("X"), out Color clr))
-                    title.GetComponent<Text>().color = clr;
-                GameObject.Find("ErrorText").GetComponent<Text>().text = info.description;
+                    title.GetComponent<UnityEngine.UI.Text>().color = clr;
+                GameObject.Find("ErrorText").GetComponent<UnityEngine.UI.Text>().text = info.description;
             }
             else if (packet.ErrorId == 0)
             {

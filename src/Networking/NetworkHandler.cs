@@ -36,7 +36,7 @@ namespace Networking
                 ProtocolType.Tcp);
             try
             {
-                skt.Connect("203.0.113.10", 2060);
+                skt.Connect(CameraScript.IP, 2060);
             }
             catch(Exception ex)
             {
@@ -48,8 +48,11 @@ namespace Networking
 
         internal void BeginHandling()
         {
-            Message.InitMessagePackets();
-            MessageHandler.Init();
+            // Both registries are filled once per process; a later world keeps them.
+            if (Message.Packets.Count == 0)
+                Message.InitMessagePackets();
+            if (MessageHandler.Handlers.Count == 0)
+                MessageHandler.Init();
 
             skt.NoDelay = true;
             skt.UseOnlyOverlappedIO = true;
@@ -105,7 +108,7 @@ namespace Networking
                         e.SetBuffer(0, length);
                         if (!skt.Connected)
                             return;
-                        skt.SendAsync(e);
+                        if (!skt.SendAsync(e)) IncomingCompleted(this, e);
                         break;
                     case IncomingStage.Sending:
                         token.Packet = null;
@@ -116,7 +119,7 @@ namespace Networking
                             e.SetBuffer(0, length);
                             if (!skt.Connected)
                                 return;
-                            skt.SendAsync(e);
+                            if (!skt.SendAsync(e)) IncomingCompleted(this, e);
                         }
                         break;
                 }
@@ -236,7 +239,7 @@ namespace Networking
                         }
                         outgoingState = OutgoingState.ReceivingBody;
                         e.SetBuffer(0, length);
-                        skt.ReceiveAsync(e);
+                        if (!skt.ReceiveAsync(e)) OutgoingCompleted(this, e);
                         break;
                     case OutgoingState.ReceivingBody:
                         var next = new byte[currHold.Length + e.BytesTransferred];
@@ -249,7 +252,7 @@ namespace Networking
                         {
                             Debug.LogWarning("BODY");
                             e.SetBuffer(0, token.Length - currHold.Length);
-                            skt.ReceiveAsync(e);
+                            if (!skt.ReceiveAsync(e)) OutgoingCompleted(this, e);
                             return;
                         }
 
@@ -263,7 +266,7 @@ namespace Networking
                             outgoingState = OutgoingState.ReceivingHdr;
                             currHold = new byte[0];
                             e.SetBuffer(0, HEADER_SIZE);
-                            skt.ReceiveAsync(e);
+                            if (!skt.ReceiveAsync(e)) OutgoingCompleted(this, e);
                         }
                         break;
                     default:
