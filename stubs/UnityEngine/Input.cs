@@ -1,0 +1,169 @@
+// Stand-in for UnityEngine's Input, KeyCode and Screen (no rendering): key and mouse state set by the
+// host (see PlayerLoop.cs), with the "went down / went up this frame" events, the axes "Horizontal" and
+// "Vertical" (WASD and arrows) and "Mouse ScrollWheel", and typed text.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Clear = 12,
+        Return = 13,
+        Pause = 19,
+        Escape = 27,
+        Space = 32,
+        Exclaim = 33,
+        DoubleQuote = 34,
+        Hash = 35,
+        Dollar = 36,
+        Percent = 37,
+        Ampersand = 38,
+        Quote = 39,
+        LeftParen = 40,
+        RightParen = 41,
+        Asterisk = 42,
+        Plus = 43,
+        Comma = 44,
+        Minus = 45,
+        Period = 46,
+        Slash = 47,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        Colon = 58,
+        Semicolon = 59,
+        Less = 60,
+        Equals = 61,
+        Greater = 62,
+        Question = 63,
+        At = 64,
+        LeftBracket = 91,
+        Backslash = 92,
+        RightBracket = 93,
+        Caret = 94,
+        Underscore = 95,
+        BackQuote = 96,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        LeftCurlyBracket = 123,
+        Pipe = 124,
+        RightCurlyBracket = 125,
+        Tilde = 126,
+        Delete = 127,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
+        KeypadPeriod = 266,
+        KeypadDivide = 267,
+        KeypadMultiply = 268,
+        KeypadMinus = 269,
+        KeypadPlus = 270,
+        KeypadEnter = 271,
+        KeypadEquals = 272,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        Insert = 277,
+        Home = 278,
+        End = 279,
+        PageUp = 280,
+        PageDown = 281,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, F13, F14, F15,
+        Numlock = 300,
+        CapsLock = 301,
+        ScrollLock = 302,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
+        RightAlt = 307,
+        LeftAlt = 308,
+        RightCommand = 309,
+        LeftCommand = 310,
+        LeftWindows = 311,
+        RightWindows = 312,
+        AltGr = 313,
+        Help = 315,
+        Print = 316,
+        SysReq = 317,
+        Break = 318,
+        Menu = 319,
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
+        internal static Vector3 s_MousePosition;
+        internal static float s_Scroll;
+        internal static string s_InputString = string.Empty;
+
+        internal static void SetKey(KeyCode key, bool down)
+        {
+            if (down && s_Held.Add(key))
+            {
+                s_Down.Add(key);
+                if (key == KeyCode.Backspace)
+                    s_InputString += "\b";
+                else if (key == KeyCode.Return || key == KeyCode.KeypadEnter)
+                    s_InputString += "\n";
+            }
+            else if (!down && s_Held.Remove(key))
+            {
+                s_Up.Add(key);
+            }
+        }
+
+        internal static void EndFrame()
+        {
+            s_Down.Clear();
+            s_Up.Clear();
+            s_Scroll = 0;
+            s_InputString = string.Empty;
+        }
+
+        public static bool GetKey(KeyCode key) => s_Held.Contains(key) || s_Down.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        public static Vector3 mousePosition => s_MousePosition;
+
+        /// <summary>Characters typed this frame; '\b' is a backspace and '\n' a return.</summary>
+        public static string inputString => s_InputString;
+
+        public static float GetAxisRaw(string axisName)
+        {
+            switch (axisName)
+            {
+                case "Horizontal":
+                    return (GetKey(KeyCode.D) || GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.A) || GetKey(KeyCode.LeftArrow) ? 1f : 0f);
+                case "Vertical":
+                    return (GetKey(KeyCode.W) || GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.S) || GetKey(KeyCode.DownArrow) ? 1f : 0f);
+                case "Mouse ScrollWheel":
+                    return s_Scroll;
+                default:
+                    throw new ArgumentException($"Input Axis {axisName} is not setup.");
+            }
+        }
+
+        /// <summary>Same as GetAxisRaw: key axes jump straight to their value.</summary>
+        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
+    }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+        }
+    }
+}
