@@ -355,7 +355,7 @@ public class Editor : MonoBehaviour {
                 tooltip.SetActive(false);
             } else {
                 tooltip.Move(Input.mousePosition);
-                tooltip.GetComponentInChildren<Text>().text = currentType == List.Ground ? data.tiles[casts[i].gameObject.name.UShortParseFast()].Name : casts[i].gameObject.name;
+                tooltip.GetComponentInChildren<Text>(true).text = currentType == List.Ground ? data.tiles[casts[i].gameObject.name.UShortParseFast()].Name : casts[i].gameObject.name;
                 tooltip.SetActive(true);
                 break;
             }

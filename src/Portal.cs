@@ -14,12 +14,13 @@ internal sealed class Portal : SimpleEntity, IDisposable
             AddName();
         // The particle effect is parented to the portal and scaled to match it.
         particleEffect = ParticleHandler.CreateParticle("PortalParticle", Child.transform, new Position(0, 0.5f), false);
-        GameObjectUtils.SetScale(particleEffect.gameObject, Child.transform.localScale);
+        if (particleEffect != null)
+            GameObjectUtils.SetScale(particleEffect.gameObject, Child.transform.localScale);
     }
  
     public override void Dispose()
     {
-        particleEffect.Stop();
+        particleEffect?.Stop();
         particleEffect = null;
         base.Dispose();
     }
