@@ -19,7 +19,7 @@ public class LevelBarManager : MonoBehaviour
     {
         // Width is the experience fraction of 300, e.g. 50/200 gives 75; the height comes from the
         // indicator's world y position.
-        indicator.AnimateSizeDelta(new Vector2(stats.Experience / (float)stats.ExperienceGoal * FullLevelAmount, indicator.transform.position.y));
+        indicator.AnimateSizeDelta(new Vector2(stats.Experience / (float)stats.ExperienceGoal * FullLevelAmount, ((RectTransform)indicator.transform).sizeDelta.y));
         levelText.text = string.Format("Level {0}", stats.Level);
     }
 }

@@ -19,7 +19,7 @@ public class ManaBarManager : MonoBehaviour
     internal static void OnUpdate(Player stats)
     {
         // The maximum includes MPBoost, e.g. 100 MP of 150+50 fills 150 of 300.
-        indicator.AnimateSizeDelta(new Vector2(stats.MP / (float)(stats.MaxMP + stats.MPBoost) * FullManaAmount, indicator.transform.position.y));
+        indicator.AnimateSizeDelta(new Vector2(stats.MP / (float)(stats.MaxMP + stats.MPBoost) * FullManaAmount, ((RectTransform)indicator.transform).sizeDelta.y));
         manaText.text = string.Format("{0}/{1}", stats.MP, stats.MaxMP + stats.MPBoost);
     }
 

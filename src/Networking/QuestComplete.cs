@@ -37,7 +37,7 @@ namespace Networking
             }
 
             // One expiry time, read once, is shared by every daily quest.
-            DateTime expire = new DateTime(rdr.ReadInt64());
+            DateTime expire = DateTime.FromBinary(rdr.ReadInt64());
             DailyQuests = new DailyQuestState[rdr.ReadByte()];
             for (int i = 0; i < DailyQuests.Length; i++)
             {
