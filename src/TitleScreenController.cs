@@ -109,7 +109,7 @@ public class TitleScreenController : MonoBehaviour
     {
         if (!Utils.IsNullOrWhiteSpace(PlayerPrefs.GetString("validUsername", string.Empty)))
         {
-            LoginHandler componentInChildren = LoginCanvas.GetComponentInChildren<LoginHandler>();
+            LoginHandler componentInChildren = LoginCanvas.GetComponentInChildren<LoginHandler>(true);
             StartCoroutine(componentInChildren.SendLoginRequest(PlayerPrefs.GetString("validUsername"), PlayerPrefs.GetString("validPassword"), delegate
             {
                 SwipeRightTo(LoginCanvas);
