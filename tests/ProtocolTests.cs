@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Linq;
+using Networking;
+using Xunit;
+
+public class ProtocolTests
+{
+    /// <summary>
+    /// Writes a message in its frame and reads the body back through a fresh instance.
+    /// </summary>
+    internal static T RoundTrip<T>(T message, out int length, out byte id) where T : Message
+    {
+        byte[] buffer = new byte[NetworkHandler.BUFFER_SIZE];
+        int written = message.Write(buffer);
+        length = (buffer[0] << 8) | buffer[1];
+        id = buffer[2];
+        var copy = (T)message.CreateInstance();
+        copy.Read(buffer.Skip(3).Take(written - 3).ToArray());
+        return copy;
+    }
+
+    [Fact]
+    public void NewTickCarriesStringAndByteArrayStats()
+    {
+        byte[] inventory = { 2, 0, 0, 0, 0 };
+        var tick = new NewTick
+        {
+            TickId = 7,
+            ServerTime = 1234567890123L,
+            TPS = 5f,
+            MSPT = 200f,
+            PlayersInWorld = 3,
+            UpdateStatuses = new[]
+            {
+                new ObjectStats
+                {
+                    Id = 42,
+                    Pos = new Position(10.5f, -3.25f),
+                    Stats = new[]
+                    {
+                        new KeyValuePair<StatsType, object>(StatsType.Name_0, "alice"),
+                        new KeyValuePair<StatsType, object>(StatsType.Inventory, inventory),
+                        new KeyValuePair<StatsType, object>(StatsType.HP_0, 95)
+                    }
+                }
+            }
+        };
+
+        NewTick read = RoundTrip(tick, out int length, out byte id);
+
+        Assert.Equal((byte)Message.MessageID.NEWTICK, id);
+        Assert.Equal(4 + 8 + 4 + 4 + 2 + 2 + 8 + 8 + 1 + (1 + 2 + 5) + (1 + 2 + 5) + (1 + 4), length);
+        Assert.Equal(7, read.TickId);
+        Assert.Equal(1234567890123L, read.ServerTime);
+        Assert.Equal(200f, read.MSPT);
+        Assert.Equal(3, read.PlayersInWorld);
+        ObjectStats stats = Assert.Single(read.UpdateStatuses);
+        Assert.Equal(42, stats.Id);
+        Assert.Equal(new Position(10.5f, -3.25f), stats.Pos);
+        Assert.Equal("alice", stats.Stats[0].Value);
+        Assert.Equal(inventory, stats.Stats[1].Value);
+        Assert.Equal(95, stats.Stats[2].Value);
+    }
+}
