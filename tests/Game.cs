@@ -33,7 +33,7 @@ internal static class Game
 
     static Game()
     {
-        CameraScript.IP = "127.0.0.1";
+        CameraScript.IP = Server.Program.Address.ToString();
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "client-tests-" + Guid.NewGuid() + ".json");
         Commands.Out = TextWriter.Null;
         Server.Program.Start();

@@ -160,7 +160,7 @@ namespace Server
         /// </summary>
         internal static void Start(int port)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            TcpListener listener = new TcpListener(Program.Address, port);
             listener.Start();
             Console.WriteLine($"Account server on http://127.0.0.1:{port}/");
             _ = Task.Run(async () =>

@@ -47,7 +47,7 @@ namespace Server
 
         internal static void Start(int port)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            TcpListener listener = new TcpListener(Program.Address, port);
             listener.Start();
             Console.WriteLine($"Game server on 127.0.0.1:{port}");
             _ = Task.Run(async () =>

@@ -22,12 +22,6 @@ namespace Server
         /// </summary>
         internal static long Now => clock.ElapsedMilliseconds;
 
-        /// <summary>
-        /// The client always uses 3000 and 2060; the settings only serve to run a second server.
-        /// </summary>
-        private static int Port(string setting, int port) =>
-            int.TryParse(Environment.GetEnvironmentVariable(setting), out int value) ? value : port;
-
         private static void Main()
         {
             Start();
@@ -44,8 +38,8 @@ namespace Server
                 Message.InitMessagePackets();
             lock (Sync)
                 World.Create();
-            AccountServer.Start(Port("SERVER_HTTP_PORT", 3000));
-            Connection.Start(Port("SERVER_GAME_PORT", 2060));
+            AccountServer.Start(3000);
+            Connection.Start(2060);
             new Thread(TickWorlds) { IsBackground = true }.Start();
         }
 
