@@ -22,6 +22,13 @@ namespace Server
         /// </summary>
         internal static long Now => clock.ElapsedMilliseconds;
 
+        /// <summary>
+        /// The address both servers listen on: SERVER_IP, the setting the client reads, else
+        /// 127.0.0.1.
+        /// </summary>
+        internal static readonly System.Net.IPAddress Address =
+            System.Net.IPAddress.Parse(Environment.GetEnvironmentVariable("SERVER_IP") ?? "127.0.0.1");
+
         private static void Main()
         {
             Start();
