@@ -273,10 +273,41 @@ namespace Host
         internal static void PrintWorld()
         {
             Out.WriteLine($"scene {SceneManager.GetActiveScene().name}");
+            Map map = SceneManager.GetActiveScene().name == "GameWorld" ? GameManager.GetInstance?.Map : null;
+            entityNames = map == null ? new Dictionary<GameObject, string>() : map.Entities.Values.Concat(map.StaticEntities.Values)
+                .Where(entity => entity.Child != null).GroupBy(entity => entity.Child).ToDictionary(group => group.Key, group => group.First().ObjectDesc.Name);
             int pooled = 0;
             foreach (GameObject root in Roots().Where(go => !IsScreenCanvas(go)))
                 PrintWorld(root.transform, 0, ref pooled);
             Out.WriteLine($"({pooled} inactive pooled objects not shown)");
+            if (map != null)
+                PrintCells(map);
+        }
+
+        private static Dictionary<GameObject, string> entityNames;
+
+        /// <summary>
+        /// The world's tilemap cells, a row a line from the top, a letter a tile (see the legend).
+        /// </summary>
+        private static void PrintCells(Map map)
+        {
+            List<string> names = new List<string>();
+            int minX = map.Tiles.Keys.Min(p => p.X), maxX = map.Tiles.Keys.Max(p => p.X);
+            int minY = map.Tiles.Keys.Min(p => p.Y), maxY = map.Tiles.Keys.Max(p => p.Y);
+            Out.WriteLine($"Tilemap cells from ({minX}, {minY}) to ({maxX}, {maxY}):");
+            for (int y = maxY; y >= minY; y--)
+            {
+                char[] row = new char[maxX - minX + 1];
+                for (int x = minX; x <= maxX; x++)
+                {
+                    TileBase tile = map.TileMap.GetTile(new Vector3Int(x, y, 0));
+                    if (tile != null && !names.Contains(tile.name))
+                        names.Add(tile.name);
+                    row[x - minX] = tile == null ? '.' : (char)('a' + names.IndexOf(tile.name));
+                }
+                Out.WriteLine("  " + new string(row));
+            }
+            Out.WriteLine("  " + string.Join(", ", names.Select((name, i) => (char)('a' + i) + " " + name)));
         }
 
         private static void PrintWorld(Transform t, int depth, ref int pooled)
@@ -289,12 +320,12 @@ namespace Host
             }
             Vector3 p = t.position;
             string line = new string(' ', depth * 2) + go.name + $" ({p.x:0.##}, {p.y:0.##})";
+            if (entityNames.TryGetValue(go, out string entity))
+                line += " = " + entity;
             if (!go.activeInHierarchy)
                 line += " inactive";
             if (go.GetComponent<SpriteRenderer>() is SpriteRenderer sr && sr.sprite != null)
                 line += " sprite " + sr.sprite.name;
-            if (go.GetComponent<Tilemap>() is Tilemap tilemap)
-                line += $" {tilemap.GetUsedTilesCount()} tile kinds";
             if (go.GetComponent<Camera>() is Camera camera)
                 line += $" camera size {camera.orthographicSize:0.##}";
             if (TextOf(go) is string text && text.Length > 0)

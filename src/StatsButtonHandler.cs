@@ -38,13 +38,13 @@ public class StatsButtonHandler : MonoBehaviour
             }
             else if (text.text.Contains("Defense"))
             {
-                text.text = "Defense: " + owner.PlayerStats[3];
-                text.color = owner.PlayerStats[3] >= owner.ObjectDesc.PlayerDefense[2] ? Color.yellow : Color.white;
+                text.text = "Defense: " + owner.PlayerStats[2];
+                text.color = owner.PlayerStats[2] >= owner.ObjectDesc.PlayerDefense[2] ? Color.yellow : Color.white;
             }
             else if (text.text.Contains("Attack"))
             {
-                text.text = "Attack: " + owner.PlayerStats[2];
-                text.color = owner.PlayerStats[2] >= owner.ObjectDesc.PlayerAttack[2] ? Color.yellow : Color.white;
+                text.text = "Attack: " + owner.PlayerStats[3];
+                text.color = owner.PlayerStats[3] >= owner.ObjectDesc.PlayerAttack[2] ? Color.yellow : Color.white;
             }
     }
 

@@ -143,14 +143,6 @@ namespace UnityEngine.Tilemaps
 
         public bool HasTile(Vector3Int position) => m_Cells.ContainsKey(position);
 
-        public int GetUsedTilesCount()
-        {
-            HashSet<object> used = new HashSet<object>(ReferenceEqualityComparer.Instance);
-            foreach (Cell c in m_Cells.Values)
-                used.Add(c.tile);
-            return used.Count;
-        }
-
         public Sprite GetSprite(Vector3Int position) => m_Cells.TryGetValue(position, out Cell c) ? c.sprite : null;
 
         public Color GetColor(Vector3Int position) => m_Cells.TryGetValue(position, out Cell c) ? c.color : Color.white;
