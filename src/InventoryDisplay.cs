@@ -165,5 +165,7 @@ class InventoryDisplay : IDisposable
     public void Dispose()
     {
         keybindTip.SetActive(true);
+        foreach (GameObject bg in backgrounds)
+            UnityEngine.Object.Destroy(bg);
     }
 }
