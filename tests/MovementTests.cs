@@ -1,0 +1,38 @@
+using System;
+using Xunit;
+
+[Collection("World")]
+public class MovementTests
+{
+    private readonly World world;
+
+    public MovementTests(World world) => this.world = world;
+
+    [Fact]
+    public void OpenGroundLetsThePlayerThroughAndAWallStopsItWithTheMoveSent()
+    {
+        // From the spawn (12.5, 12.5) straight down over open ground into the Nexus's south wall
+        // (tile row 0): the player's 0.25 box stops at y 1.25.
+        Game.Do("key Z");
+        float x = world.Player.RenderedPosition.X;
+        float cameraOffset = CameraY() - world.Player.RenderedPosition.Y;
+        Game.Do("key S 2");
+        Assert.InRange(world.Player.RenderedPosition.Y, 1.2f, 1.3f);
+        Assert.Equal(x, world.Player.RenderedPosition.X);
+        Assert.Equal(cameraOffset, CameraY() - world.Player.RenderedPosition.Y, 2);
+        Assert.True(Game.Until(() => Math.Abs(ServerY() - world.Player.RenderedPosition.Y) < 0.01f, 2));
+
+        Game.Do("key W down");
+        Game.Until(() => world.Player.RenderedPosition.Y >= 12.5f, 3);
+        Game.Do("key W up");
+        Assert.InRange(world.Player.RenderedPosition.Y, 12.4f, 12.8f);
+    }
+
+    private static float CameraY() => Game.Find("Main Camera").transform.position.y;
+
+    private float ServerY()
+    {
+        lock (Server.Program.Sync)
+            return Server.World.All[Server.World.NEXUS].Objects[world.Map.PlayerId].Y;
+    }
+}
