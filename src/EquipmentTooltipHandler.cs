@@ -83,7 +83,7 @@ public sealed class EquipmentTooltipHandler : MonoBehaviour {
                 case "StatBoosts":
                     if (item.BaseItem.StatsBoost == null) {
                         text.gameObject.SetActive(false);
-                        return;
+                        break;
                     }
 
                     text.gameObject.SetActive(item.BaseItem.StatsBoost.Count > 0);
