@@ -146,7 +146,7 @@ namespace Server
     }
 
     /// <summary>
-    /// HTTP on 127.0.0.1:3000, GET only: /account/register, /account/verify and
+    /// HTTP on port 3000, GET only: /account/register, /account/verify and
     /// /account/purchaseCharSlot with username and password (the client's salted SHA-256) in the
     /// query. Errors are &lt;Error&gt;text&lt;/Error&gt; with status 200, as the client reads them.
     /// </summary>
@@ -162,7 +162,7 @@ namespace Server
         {
             TcpListener listener = new TcpListener(Program.Address, port);
             listener.Start();
-            Console.WriteLine($"Account server on http://127.0.0.1:{port}/");
+            Console.WriteLine($"Account server on http://{Program.Address}:{port}/");
             _ = Task.Run(async () =>
             {
                 while (true)

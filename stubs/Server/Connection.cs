@@ -49,7 +49,7 @@ namespace Server
         {
             TcpListener listener = new TcpListener(Program.Address, port);
             listener.Start();
-            Console.WriteLine($"Game server on 127.0.0.1:{port}");
+            Console.WriteLine($"Game server on {Program.Address}:{port}");
             _ = Task.Run(async () =>
             {
                 while (true)
