@@ -230,9 +230,11 @@ namespace Host
             Button statsButton = Ui.Button("StatsButton", hud, 600, 200, 40, 40, "S");
             StatsButtonHandler statsHandler = statsButton.gameObject.AddComponent<StatsButtonHandler>();
             statsHandler.background = statsPanel;
-            PointerTrigger trigger = statsButton.gameObject.AddComponent<PointerTrigger>();
-            trigger.Down = statsHandler.PointerDown;
-            trigger.Up = statsHandler.PointerUp;
+            EventTrigger trigger = statsButton.gameObject.AddComponent<EventTrigger>();
+            trigger.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerDown });
+            trigger.triggers.Add(new EventTrigger.Entry { eventID = EventTriggerType.PointerUp });
+            trigger.triggers[0].callback.AddListener(data => statsHandler.PointerDown());
+            trigger.triggers[1].callback.AddListener(data => statsHandler.PointerUp());
             statsPanel.SetActive(false);
 
             Image equipment = Ui.Image("Equipment", hud, 770, -40, 370, 100, Ui.Panel, false);
