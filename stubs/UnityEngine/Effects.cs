@@ -53,10 +53,6 @@ namespace UnityEngine
 
             internal MainModule(ParticleSystem system) => m_System = system;
 
-            public float duration { get => m_System.m_Duration; set => m_System.m_Duration = value; }
-            public bool loop { get => m_System.m_Loop; set => m_System.m_Loop = value; }
-            public bool playOnAwake { get => m_System.m_PlayOnAwake; set => m_System.m_PlayOnAwake = value; }
-            public MinMaxCurve startLifetime { get => m_System.m_StartLifetime; set => m_System.m_StartLifetime = value; }
             public MinMaxGradient startColor { get => m_System.m_StartColor; set => m_System.m_StartColor = value; }
         }
 
@@ -162,6 +158,5 @@ namespace UnityEngine
     public sealed class BoxCollider : Component
     {
         public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 center { get; set; }
     }
 }

@@ -147,7 +147,6 @@ namespace UnityEngine.EventSystems
         public int sortingOrder;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-        public bool isValid => !(gameObject is null);
 
         public override string ToString() => gameObject is null ? "(none)" : gameObject.name;
     }
@@ -202,15 +201,6 @@ namespace UnityEngine.EventSystems
             {
                 alreadySelecting = false;
             }
-        }
-
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            List<RaycastResult> hits = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, hits);
-            return hits.Count > 0;
         }
 
         /// <summary>Raycast-target UI under the pointer, topmost first.</summary>

@@ -9,18 +9,10 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
     [Serializable]
     public abstract class UnityEventBase
     {
         public abstract void RemoveAllListeners();
-
-        public int GetPersistentEventCount() => 0;
-
-        internal abstract int ListenerCount { get; }
 
         internal UnityEventBase Copy()
         {
@@ -41,11 +33,7 @@ namespace UnityEngine.Events
 
         public void AddListener(TAction call) => m_Calls.Add(call);
 
-        public void RemoveListener(TAction call) => m_Calls.Remove(call);
-
         public override void RemoveAllListeners() => m_Calls.Clear();
-
-        internal override int ListenerCount => m_Calls.Count;
 
         internal override void CopyTo(UnityEventBase target) => ((UnityEventBase<TAction>)target).m_Calls = new List<TAction>(m_Calls);
 
@@ -69,16 +57,6 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction<T0> call in Snapshot())
                 call(arg0);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>>
-    {
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> call in Snapshot())
-                call(arg0, arg1);
         }
     }
 }

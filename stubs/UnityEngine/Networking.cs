@@ -13,8 +13,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] m_Data;
 
-        public byte[] data => m_Data;
-
         public string text => m_Data == null ? null : Encoding.UTF8.GetString(m_Data);
 
         public void Dispose()
@@ -55,7 +53,6 @@ namespace UnityEngine.Networking
         public Result result { get; private set; } = Result.InProgress;
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isDone => m_Operation != null && m_Operation.isDone;
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
 

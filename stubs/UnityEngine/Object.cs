@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Object and ScriptableObject (no rendering): identity, Unity's "== null" for
-// destroyed objects, Destroy (deferred to the end of the frame), DontDestroyOnLoad and Instantiate
+// destroyed objects, Destroy (deferred to the end of the frame) and Instantiate
 // (a deep copy of a GameObject tree and its components, with references inside the tree remapped).
 using System;
 using System.Collections;
@@ -28,8 +28,6 @@ namespace UnityEngine
             set => m_Name = value ?? string.Empty;
         }
 
-        public int GetInstanceID() => m_InstanceID;
-
         internal static bool IsNull(Object o) => o is null || o.m_Destroyed;
 
         public static implicit operator bool(Object o) => !IsNull(o);
@@ -57,27 +55,7 @@ namespace UnityEngine
                 PlayerLoop.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj) => PlayerLoop.DestroyNow(obj);
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (!(go is null))
-                go.transform.root.gameObject.m_DontDestroyOnLoad = true;
-        }
-
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Cloner.Clone(original, parent, instantiateInWorldSpace, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Cloner.Clone(original, null, false, (position, rotation));
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Cloner.Clone(original, parent, false, (position, rotation));
 
         /// <summary>
         /// Copy of a non-GameObject asset (material, texture, sprite...). Types with state that must

@@ -10,12 +10,10 @@
 //   PlayerLoop.SetMouseButton(int button, bool down)
 //   PlayerLoop.SetMousePosition(float x, float y)   screen pixels, origin bottom-left.
 //   PlayerLoop.Scroll(float delta)                  this frame's "Mouse ScrollWheel" value.
-//   PlayerLoop.TypeText(string text)                typed characters; they go to the focused InputField.
 //   PlayerLoop.AllGameObjects                       live scene objects, in creation order.
 //   PlayerLoop.GuiLabels                            (rect, text) of the GUI.Label calls of the last frame.
 //   PlayerLoop.GetScreenRect(RectTransform rt)      screen rectangle of a UI element.
-//   PlayerLoop.PrintLog, PlayerLoop.QuitRequested   console output on/off; set by Application.Quit.
-//   Screen.SetResolution(int width, int height, bool fullscreen)          (default 1920x1080)
+//   PlayerLoop.PrintLog, PlayerLoop.QuitRequested   console output on/off; a quit request.
 //   Resources.Register(string path, params Object[] assets)               what Resources.Load returns
 //   SceneManager.SceneBuilder = (string sceneName) => { ... }             builds a loaded scene
 //   PlayerPrefs.FilePath      (else $UNITY_PLAYERPREFS, else ~/.unity-playerprefs.json)
@@ -55,8 +53,6 @@ namespace UnityEngine
         public static void SetMousePosition(float x, float y) => Input.s_MousePosition = new Vector3(x, y, 0);
 
         public static void Scroll(float delta) => Input.s_Scroll += delta;
-
-        public static void TypeText(string text) => Input.s_InputString += text;
 
         public static Rect GetScreenRect(RectTransform rt)
         {
@@ -183,12 +179,12 @@ namespace UnityEngine
             go.m_Destroyed = true;
         }
 
-        /// <summary>Destroys every scene object but the DontDestroyOnLoad ones (for a scene load).</summary>
+        /// <summary>Destroys every scene object (for a scene load).</summary>
         internal static void DestroyScene()
         {
             foreach (GameObject go in s_Objects.ToArray())
             {
-                if (!go.m_Destroyed && go.transform.m_Parent is null && !go.m_DontDestroyOnLoad)
+                if (!go.m_Destroyed && go.transform.m_Parent is null)
                     DestroyNow(go);
             }
             s_Objects.RemoveAll(go => go.m_Destroyed);

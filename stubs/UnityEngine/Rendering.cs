@@ -73,10 +73,6 @@ namespace UnityEngine
             m_Pixels = new Color[width * height];
         }
 
-        /// <summary>Coordinates outside the texture are clamped to its edge.</summary>
-        public Color GetPixel(int x, int y) =>
-            m_Width == 0 || m_Height == 0 ? Color.clear : m_Pixels[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)];
-
         public Color[] GetPixels() => (Color[])m_Pixels.Clone();
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
@@ -100,17 +96,6 @@ namespace UnityEngine
             if (colors.Length != m_Pixels.Length)
                 throw new ArgumentException($"Texture2D.SetPixels: {colors.Length} colours for a {m_Width}x{m_Height} texture.");
             Array.Copy(colors, m_Pixels, colors.Length);
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            if (colors.Length < blockWidth * blockHeight)
-                throw new ArgumentException("Texture2D.SetPixels: too few colours for the block.");
-            for (int row = 0; row < blockHeight; row++)
-            {
-                for (int col = 0; col < blockWidth; col++)
-                    SetPixel(x + col, y + row, colors[row * blockWidth + col]);
-            }
         }
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
@@ -239,7 +224,6 @@ namespace UnityEngine
 
         private T Get<T>(string n, T fallback) => m_Properties.TryGetValue(n, out object v) && v is T t ? t : fallback;
 
-        public bool HasProperty(string n) => m_Properties.ContainsKey(n);
         public void SetFloat(string n, float value) => m_Properties[n] = value;
         public float GetFloat(string n) => Get(n, 0f);
         public void SetColor(string n, Color value) => m_Properties[n] = value;
@@ -263,7 +247,6 @@ namespace UnityEngine
         public int[] triangles { get; set; } = Array.Empty<int>();
         public Vector2[] uv { get; set; } = Array.Empty<Vector2>();
         public Bounds bounds { get; set; }
-        public int vertexCount => m_Vertices.Length;
         public bool isDynamic { get; private set; }
 
         public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
@@ -305,7 +288,6 @@ namespace UnityEngine
         [NonSerialized]
         private bool m_OwnsMaterial;
 
-        public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;

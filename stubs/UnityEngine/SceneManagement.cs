@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.SceneManagement (no rendering): loading a scene (at the start of the next
-// frame, as Unity does) destroys the current scene's objects except the DontDestroyOnLoad ones and
+// frame, as Unity does) destroys the current scene's objects and
 // calls the host's SceneManager.SceneBuilder to build the named scene; Awake/OnEnable of the new
 // objects run once the whole scene is built.
 using System;
@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
         internal int m_Handle;
 
         public string name => m_Name ?? string.Empty;
-        public bool isLoaded => m_Name != null;
     }
 
     public static class SceneManager

@@ -45,8 +45,6 @@ namespace UnityEngine
             get => s_DataPath ?? Environment.GetEnvironmentVariable("UNITY_DATA_PATH") ?? Directory.GetCurrentDirectory();
             set => s_DataPath = value;
         }
-
-        public static void Quit() => PlayerLoop.QuitRequested = true;
     }
 
     /// <summary>

@@ -64,8 +64,6 @@ namespace TMPro
         public float fontSize { get; set; } = 36f;
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public bool enableWordWrapping { get; set; } = true;
-        public bool richText { get; set; } = true;
     }
 
     public class TextMeshProUGUI : TMP_Text

@@ -23,14 +23,7 @@ namespace UnityEngine
                 s.z == 0 ? 0 : Mathf.FloorToInt(local.z / s.z));
         }
 
-        public Vector3 CellToLocal(Vector3Int cell) => Vector3.Scale(cell, cellSize);
-
         public Vector3Int WorldToCell(Vector3 world) => LocalToCell(transform.InverseTransformPoint(world));
-
-        /// <summary>The cell's lower-left corner in world space.</summary>
-        public Vector3 CellToWorld(Vector3Int cell) => transform.TransformPoint(CellToLocal(cell));
-
-        public Vector3 GetCellCenterWorld(Vector3Int cell) => transform.TransformPoint(CellToLocal(cell) + cellSize * 0.5f);
     }
 
     public sealed class Grid : GridLayout
@@ -141,23 +134,7 @@ namespace UnityEngine.Tilemaps
 
         public T GetTile<T>(Vector3Int position) where T : TileBase => GetTile(position) as T;
 
-        public bool HasTile(Vector3Int position) => m_Cells.ContainsKey(position);
-
         public Sprite GetSprite(Vector3Int position) => m_Cells.TryGetValue(position, out Cell c) ? c.sprite : null;
-
-        public Color GetColor(Vector3Int position) => m_Cells.TryGetValue(position, out Cell c) ? c.color : Color.white;
-
-        /// <summary>Ignored where the tile locks its colour (a Tile does by default).</summary>
-        public void SetColor(Vector3Int position, Color value)
-        {
-            if (m_Cells.TryGetValue(position, out Cell c) && (c.flags & TileFlags.LockColor) == 0)
-            {
-                c.color = value;
-                m_Cells[position] = c;
-            }
-        }
-
-        public Matrix4x4 GetTransformMatrix(Vector3Int position) => m_Cells.TryGetValue(position, out Cell c) ? c.transform : Matrix4x4.identity;
 
         /// <summary>Ignored where the tile locks its transform.</summary>
         public void SetTransformMatrix(Vector3Int position, Matrix4x4 value)
@@ -170,15 +147,5 @@ namespace UnityEngine.Tilemaps
         }
 
         public void ClearAllTiles() => m_Cells.Clear();
-
-        public void RefreshTile(Vector3Int position)
-        {
-            if (m_Cells.TryGetValue(position, out Cell c))
-                Fill(position, c.tile);
-        }
-    }
-
-    public sealed class TilemapRenderer : Renderer
-    {
     }
 }

@@ -48,12 +48,6 @@ namespace UnityEngine
             set => m_LocalScale = value;
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => m_LocalRotation.eulerAngles;
-            set => m_LocalRotation = Quaternion.Euler(value);
-        }
-
         public Transform parent
         {
             get => m_Parent;
@@ -75,14 +69,11 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
         }
 
         /// <summary>Parent scales times the local scale, ignoring the skew of rotated parents.</summary>
         public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
 
         public Transform root
@@ -101,28 +92,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => m_Children[index];
 
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
-
-        /// <summary>A child by name, active or not; "a/b" goes down several levels.</summary>
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in t.m_Children)
-                {
-                    if (child.name == part)
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                if (next is null)
-                    return null;
-                t = next;
-            }
-            return t;
-        }
 
         public bool IsChildOf(Transform p)
         {
@@ -193,15 +162,11 @@ namespace UnityEngine
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
         /// <summary>In Space.Self the move follows the object's rotation (not its scale).</summary>
         public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
             position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 
         public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) => Rotate(Quaternion.Euler(eulers), relativeTo);
 
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) =>
             Rotate(Quaternion.Euler(xAngle, yAngle, zAngle), relativeTo);

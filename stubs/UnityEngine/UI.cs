@@ -28,20 +28,8 @@ namespace UnityEngine
         LowerRight,
     }
 
-    public enum FontStyle
-    {
-        Normal,
-        Bold,
-        Italic,
-        BoldAndItalic,
-    }
-
     public class Font : Object
     {
-        public Font()
-        {
-        }
-
         public Font(string name) => this.name = name;
     }
 
@@ -106,7 +94,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
@@ -115,8 +102,6 @@ namespace UnityEngine.UI
         {
             Simple,
             Sliced,
-            Tiled,
-            Filled,
         }
 
         [SerializeField]
@@ -129,14 +114,6 @@ namespace UnityEngine.UI
         }
 
         public Type type { get; set; } = Type.Simple;
-
-        private float m_FillAmount = 1f;
-
-        public float fillAmount
-        {
-            get => m_FillAmount;
-            set => m_FillAmount = Mathf.Clamp01(value);
-        }
     }
 
     public class RawImage : MaskableGraphic
@@ -157,31 +134,12 @@ namespace UnityEngine.UI
 
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
     }
 
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
-        public Color selectedColor { get; set; }
-        public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
-
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = Color.white,
-            highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f),
-            pressedColor = new Color(0.78431374f, 0.78431374f, 0.78431374f),
-            selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f),
-            disabledColor = new Color(0.78431374f, 0.78431374f, 0.78431374f, 0.5019608f),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f,
-        };
     }
 
     /// <summary>Base of the controls: interactable, colours, selection on press.</summary>
@@ -196,7 +154,7 @@ namespace UnityEngine.UI
             set => m_Interactable = value;
         }
 
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public ColorBlock colors { get; set; }
         public Graphic targetGraphic { get; set; }
 
         public virtual bool IsInteractable() => m_Interactable;
@@ -270,8 +228,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-
         /// <summary>The check mark shows only while on.</summary>
         internal override void EngineEnable()
         {
@@ -330,8 +286,6 @@ namespace UnityEngine.UI
             set => this.value = Mathf.Lerp(minValue, maxValue, value);
         }
 
-        public void SetValueWithoutNotify(float input) => Set(input, false);
-
         private void Set(float input, bool notify)
         {
             float v = Mathf.Clamp(input, Math.Min(minValue, maxValue), Math.Max(minValue, maxValue));
@@ -377,7 +331,6 @@ namespace UnityEngine.UI
         [SerializeField]
         internal float m_Value;
 
-        public float size { get; set; } = 0.2f;
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
 
         public float value
@@ -392,8 +345,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-
-        public void SetValueWithoutNotify(float input) => m_Value = Mathf.Clamp01(input);
     }
 
     /// <summary>
@@ -438,8 +389,6 @@ namespace UnityEngine.UI
             get => m_Text;
             set => SetText(value, true);
         }
-
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         private void SetText(string value, bool notify)
         {
