@@ -108,7 +108,7 @@ namespace Networking
                         e.SetBuffer(0, length);
                         if (!skt.Connected)
                             return;
-                        if (!skt.SendAsync(e)) IncomingCompleted(this, e);
+                        if (!skt.SendAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => IncomingCompleted(this, e));
                         break;
                     case IncomingStage.Sending:
                         token.Packet = null;
@@ -119,7 +119,7 @@ namespace Networking
                             e.SetBuffer(0, length);
                             if (!skt.Connected)
                                 return;
-                            if (!skt.SendAsync(e)) IncomingCompleted(this, e);
+                            if (!skt.SendAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => IncomingCompleted(this, e));
                         }
                         break;
                 }
@@ -239,7 +239,7 @@ namespace Networking
                         }
                         outgoingState = OutgoingState.ReceivingBody;
                         e.SetBuffer(0, length);
-                        if (!skt.ReceiveAsync(e)) OutgoingCompleted(this, e);
+                        if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
                         break;
                     case OutgoingState.ReceivingBody:
                         var next = new byte[currHold.Length + e.BytesTransferred];
@@ -252,7 +252,7 @@ namespace Networking
                         {
                             Debug.LogWarning("BODY");
                             e.SetBuffer(0, token.Length - currHold.Length);
-                            if (!skt.ReceiveAsync(e)) OutgoingCompleted(this, e);
+                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
                             return;
                         }
 
@@ -266,7 +266,7 @@ namespace Networking
                             outgoingState = OutgoingState.ReceivingHdr;
                             currHold = new byte[0];
                             e.SetBuffer(0, HEADER_SIZE);
-                            if (!skt.ReceiveAsync(e)) OutgoingCompleted(this, e);
+                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
                         }
                         break;
                     default:
