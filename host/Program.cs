@@ -35,7 +35,7 @@ namespace Host
             }) { IsBackground = true };
             reader.Start();
 
-            while (!PlayerLoop.QuitRequested && !Commands.QuitRequested)
+            while (!Commands.QuitRequested)
             {
                 if (lines.TryTake(out string line))
                     Commands.Run(line);

@@ -13,7 +13,6 @@
 //   PlayerLoop.AllGameObjects                       live scene objects, in creation order.
 //   PlayerLoop.GuiLabels                            (rect, text) of the GUI.Label calls of the last frame.
 //   PlayerLoop.GetScreenRect(RectTransform rt)      screen rectangle of a UI element.
-//   PlayerLoop.PrintLog, PlayerLoop.QuitRequested   console output on/off; a quit request.
 //   Resources.Register(string path, params Object[] assets)               what Resources.Load returns
 //   SceneManager.SceneBuilder = (string sceneName) => { ... }             builds a loaded scene
 //   PlayerPrefs.FilePath      (else $UNITY_PLAYERPREFS, else ~/.unity-playerprefs.json)
@@ -37,10 +36,6 @@ namespace UnityEngine
         private static readonly List<(Object obj, float time)> s_DestroyQueue = new List<(Object, float)>();
         internal static List<(Rect rect, string text)> s_GuiLabels = new List<(Rect, string)>();
         private static List<(Rect rect, string text)> s_LastGuiLabels = new List<(Rect, string)>();
-
-        public static bool PrintLog { get; set; } = true;
-
-        public static bool QuitRequested { get; internal set; }
 
         public static IReadOnlyList<(Rect rect, string text)> GuiLabels => s_LastGuiLabels;
 

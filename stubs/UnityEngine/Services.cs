@@ -23,8 +23,6 @@ namespace UnityEngine
 
         private static void Write(string prefix, string message)
         {
-            if (!PlayerLoop.PrintLog)
-                return;
             lock (s_Lock)
             {
                 Console.Out.WriteLine(prefix + message);
