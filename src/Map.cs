@@ -181,6 +181,8 @@ internal sealed class Map
         //this function can complete.
         int incomingWallUpdateCount = WallUpdateCount;
 
+        // AddWall takes the same lock, so a wall added by the next packet waits for this pass.
+        lock (Walls)
         foreach (Wall wall in Walls.Values)
         {
             // A newer update packet arrived; its own pass will redo every wall.
@@ -325,6 +327,7 @@ internal sealed class Map
     /// </summary>
     internal void AddWall(IntPosition pos, Wall wall)
     {
+        lock (Walls)
         if (!Walls.ContainsKey(pos))
             Walls.Add(pos, wall);
         else
