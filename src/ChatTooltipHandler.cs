@@ -21,6 +21,11 @@ public sealed class ChatTooltipHandler : MonoBehaviour {
 
     internal static ChatTooltipHandler GetInstance;
 
+    /// <summary>
+    /// Names of the players blocked in this run of the game; TextHandler drops their lines.
+    /// </summary>
+    internal static readonly HashSet<string> Blocked = new HashSet<string>();
+
     private ServerPlayer selectedPlayer;
 
     private bool openedThisFrame;
@@ -62,7 +67,8 @@ public sealed class ChatTooltipHandler : MonoBehaviour {
         if (selectedPlayer == null)
             return;
 
-        Networking.TextHandler.AddText(new Networking.Text { TextColor = 0xff0000, Message = $"Blocking Players has not been implemented yet" });
+        Blocked.Add(selectedPlayer.Name);
+        Networking.TextHandler.AddText(new Networking.Text { TextColor = 0xff0000, Message = $"{selectedPlayer.Name} has been blocked" });
         gameObject.SetActive(false);
     }
 

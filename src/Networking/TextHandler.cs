@@ -14,6 +14,8 @@ namespace Networking
         protected override void HandlePacket(Text packet,
             GameManager manager)
         {
+            if (ChatTooltipHandler.Blocked.Contains(packet.Name))
+                return;
             AddText(packet);
         }
 
