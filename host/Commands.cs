@@ -281,26 +281,34 @@ namespace Host
                 PrintWorld(root.transform, 0, ref pooled);
             Out.WriteLine($"({pooled} inactive pooled objects not shown)");
             if (map != null)
-                PrintCells(map);
+                PrintCells(map.TileMap);
+            else if (SceneManager.GetActiveScene().name == "Editor")
+                foreach (string name in new[] { "GroundTilemap", "ObjectTilemap" })
+                    PrintCells(GameObject.Find(name).GetComponent<Tilemap>());
         }
 
         private static Dictionary<GameObject, string> entityNames;
 
         /// <summary>
-        /// The world's tilemap cells, a row a line from the top, a letter a tile (see the legend).
+        /// A tilemap's cells, a row a line from the top, a letter a tile (see the legend).
         /// </summary>
-        private static void PrintCells(Map map)
+        private static void PrintCells(Tilemap tilemap)
         {
+            if (tilemap.size.x == 0)
+            {
+                Out.WriteLine($"{tilemap.name}: no cells");
+                return;
+            }
             List<string> names = new List<string>();
-            int minX = map.Tiles.Keys.Min(p => p.X), maxX = map.Tiles.Keys.Max(p => p.X);
-            int minY = map.Tiles.Keys.Min(p => p.Y), maxY = map.Tiles.Keys.Max(p => p.Y);
-            Out.WriteLine($"Tilemap cells from ({minX}, {minY}) to ({maxX}, {maxY}):");
+            int minX = tilemap.origin.x, maxX = minX + tilemap.size.x - 1;
+            int minY = tilemap.origin.y, maxY = minY + tilemap.size.y - 1;
+            Out.WriteLine($"{tilemap.name} cells from ({minX}, {minY}) to ({maxX}, {maxY}):");
             for (int y = maxY; y >= minY; y--)
             {
                 char[] row = new char[maxX - minX + 1];
                 for (int x = minX; x <= maxX; x++)
                 {
-                    TileBase tile = map.TileMap.GetTile(new Vector3Int(x, y, 0));
+                    TileBase tile = tilemap.GetTile(new Vector3Int(x, y, 0));
                     if (tile != null && !names.Contains(tile.name))
                         names.Add(tile.name);
                     row[x - minX] = tile == null ? '.' : (char)('a' + names.IndexOf(tile.name));

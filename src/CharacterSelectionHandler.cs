@@ -27,6 +27,7 @@ public class CharacterSelectionHandler : MonoBehaviour
     private SilverDisplay buySlotSilverDisplay;
 
     private int maxChars;
+    private string headerText;
 
     private void Start()
     {
@@ -71,7 +72,9 @@ public class CharacterSelectionHandler : MonoBehaviour
         this.silverDisplay.SetAmount(Utils.IntParseFast(xml.Element("Silver").Value));
 
         this.maxChars = Utils.IntParseFast(xml.Element("Chars").Attribute("maxNumChars").Value);
-        Header.text = Header.text.Replace("$USER", xml.Element("Name").Value);
+        if (headerText == null)
+            headerText = Header.text;
+        Header.text = headerText.Replace("$USER", xml.Element("Name").Value);
 
         selections.ForEach(selection => Destroy(selection));
         selections.Clear();

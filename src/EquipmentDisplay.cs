@@ -157,11 +157,10 @@ class EquipmentDisplay : IDisposable
             else if (portals.Count() > 0)
             {
                 background.gameObject.AnimateSizeDelta(new Vector2(370, 200));
-                // The callback runs the query again when it fires, so it targets whichever portal
-                // is first at that moment, not necessarily the one shown.
-                PartyManager.TryPortal(portals.First().ObjectDesc.DungeonName, () => CameraScript.CurrentNetwork.SendMessage(new UsePortal
+                SimpleEntity portal = portals.First();
+                PartyManager.TryPortal(portal.ObjectDesc.DungeonName, () => CameraScript.CurrentNetwork.SendMessage(new UsePortal
                 {
-                    ObjectId = portals.First().Id
+                    ObjectId = portal.Id
                 }));
             }
             else if (blacksmiths.Count() > 0)

@@ -17,8 +17,7 @@ public class LevelBarManager : MonoBehaviour
 
     internal static void OnUpdate(Player stats)
     {
-        // Width is the experience fraction of 300, e.g. 50/200 gives 75; the height comes from the
-        // indicator's world y position.
+        // Width is the experience fraction of 300, e.g. 50/200 gives 75; the height stays as it is.
         indicator.AnimateSizeDelta(new Vector2(stats.Experience / (float)stats.ExperienceGoal * FullLevelAmount, ((RectTransform)indicator.transform).sizeDelta.y));
         levelText.text = string.Format("Level {0}", stats.Level);
     }

@@ -24,6 +24,7 @@ public class PartyManager : MonoBehaviour {
     
     internal static void PreTick() {
         currentEnabled = "";
+        callback = null;
         containerDisplay.SetEnabled(false);
     }
 

@@ -66,11 +66,12 @@ internal static class Utils
     }
 
     /// <summary>
-    /// Moves the alpha by speed a second, kept between 0 and 1; with children, their graphics too.
+    /// Moves the alpha by speed a second, kept between 0 and 1; with children, their graphics too,
+    /// but for those tagged FixedAlpha.
     /// </summary>
     internal static void ChangeUIAlpha(this GameObject obj, float speed, bool children = false)
     {
-        IEnumerable<Graphic> graphics = children ? obj.GetComponentsInChildren<Graphic>(true) : obj.GetComponents<Graphic>();
+        IEnumerable<Graphic> graphics = children ? obj.GetComponentsInChildren<Graphic>(true).Where(graphic => !graphic.CompareTag("FixedAlpha")) : obj.GetComponents<Graphic>();
         foreach (Graphic graphic in graphics)
             graphic.color = WithAlpha(graphic.color, graphic.color.a + speed * Time.deltaTime);
     }

@@ -13,7 +13,7 @@ public class DialogTests
     public DialogTests(World world) => this.world = world;
 
     [Fact]
-    public void ThePolishResultIsShownThroughTheConversions()
+    public void ThePolishResultIsShownThroughTheConversionsAndTheTalkEndsAwayFromTheSmith()
     {
         float startX = world.Player.Position.X;
         float smithX = world.Entity("Old Blacksmith").Position.X;
@@ -45,6 +45,9 @@ public class DialogTests
         }
         Assert.Null(Game.Find("QuickDialog"));
         Assert.Equal(typeof(Map), InputHandler.Focus);
+
+        Game.Do("key " + OptionsHandler.GetKeyCode("interactKey"), "wait 0.3");
+        Assert.Null(Game.Find("QuickDialog"));
     }
 
     [Fact]

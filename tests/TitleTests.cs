@@ -44,7 +44,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void PlayUsesTheRememberedLoginUntilLogOut()
+    public void PlayUsesTheRememberedLoginUntilLogOutAndTheNextLoginHeadsTheList()
     {
         string name = Game.LogIn();
         Game.Title();
@@ -57,6 +57,10 @@ public class TitleTests
         Game.Do("click PlayButton");
         Assert.True(Game.Until(() => Game.Find("LoginPanel") != null));
         Assert.Equal(string.Empty, PlayerPrefs.GetString("validUsername"));
+
+        Game.Do("wait 1.2", "click LoginBack", "wait 1.2");
+        string other = Game.LogIn();
+        Assert.Contains(other, Game.Text("Header"));
     }
 
     [Fact]

@@ -329,8 +329,7 @@ namespace Server
                 new QuestState(QuestState.Quests.SEND_MESSAGE, Account.ChatQuest ? 1 : 0),
                 new QuestState(QuestState.Quests.KILL_ENEMY, Account.KillQuest ? 1 : 0)
             };
-            // An Unspecified time, so the client's new DateTime(ToBinary()) reads it back.
-            DateTime expire = DateTime.SpecifyKind(DateTime.Today.AddDays(1), DateTimeKind.Unspecified);
+            DateTime expire = DateTime.Today.AddDays(1);
             Send(new QuestComplete
             {
                 PercentDone = (byte)(100 * quests.Count(x => x.Complete) / quests.Length),

@@ -4,6 +4,7 @@
 // and the Tilemap's transform.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -147,5 +148,11 @@ namespace UnityEngine.Tilemaps
         }
 
         public void ClearAllTiles() => m_Cells.Clear();
+
+        /// <summary>The lowest used cell; with size, the box the used cells fill.</summary>
+        public Vector3Int origin => m_Cells.Count == 0 ? Vector3Int.zero : new Vector3Int(m_Cells.Keys.Min(c => c.x), m_Cells.Keys.Min(c => c.y), 0);
+
+        public Vector3Int size => m_Cells.Count == 0 ? Vector3Int.zero :
+            new Vector3Int(m_Cells.Keys.Max(c => c.x) + 1 - origin.x, m_Cells.Keys.Max(c => c.y) + 1 - origin.y, 1);
     }
 }
