@@ -1,6 +1,6 @@
 /// <summary>
-/// Reads what NWriter writes: multi-byte integers and doubles in network (big-endian) byte order,
-/// floats in host order as NWriter sends them, and strings as UTF-8. ReadString stays
+/// Reads what NWriter writes: multi-byte integers, floats and doubles in network (big-endian) byte
+/// order, and strings as UTF-8. ReadString stays
 /// BinaryReader's own 7-bit length format.
 /// </summary>
 public class NReader : System.IO.BinaryReader
@@ -18,6 +18,12 @@ public class NReader : System.IO.BinaryReader
                         (uint)System.Net.IPAddress.NetworkToHostOrder((int)base.ReadUInt32());
     public override ulong ReadUInt64() =>
                         (ulong)System.Net.IPAddress.NetworkToHostOrder((long)base.ReadUInt64());
+    public override float ReadSingle()
+    {
+        var buff = base.ReadBytes(4);
+        System.Array.Reverse(buff);
+        return System.BitConverter.ToSingle(buff, 0);
+    }
     public override double ReadDouble()
     {
         var buff = base.ReadBytes(8);

@@ -21,8 +21,12 @@ public class NWriter : System.IO.BinaryWriter
                         base.Write((uint)System.Net.IPAddress.HostToNetworkOrder((int)value));
     public override void Write(ulong value) =>
                         base.Write((ulong)System.Net.IPAddress.HostToNetworkOrder((long)value));
-    public override void Write(float value) =>
-                        base.Write(System.BitConverter.GetBytes(value));
+    public override void Write(float value)
+    {
+        var buff = System.BitConverter.GetBytes(value);
+        System.Array.Reverse(buff);
+        base.Write(buff);
+    }
     public override void Write(double value)
     {
         var buff = System.BitConverter.GetBytes(value);

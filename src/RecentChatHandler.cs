@@ -69,13 +69,13 @@ public class RecentChatHandler : MonoBehaviour {
 
         StringBuilder builder = new StringBuilder();
         if (!Utils.IsNullOrWhiteSpace(packet.Name)) {
-            builder.Append("<color=#" + packet.NameColor.ToString("X") + ">");
+            builder.Append("<color=#" + packet.NameColor.ToString("X6") + ">");
             builder.Append(packet.Name);
             builder.Append("</color>");
             builder.Append(": ");
         }
 
-        builder.Append("<color=#" + packet.TextColor.ToString("X") + ">");
+        builder.Append("<color=#" + packet.TextColor.ToString("X6") + ">");
         builder.Append(packet.Message);
         builder.Append("</color>");
         builder.Append("\n");

@@ -1,4 +1,7 @@
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using TMPro;
 using UnityEngine.UI;
 using Xunit;
@@ -64,5 +67,44 @@ public class ChatTests
             lock (Server.Program.Sync)
                 nexus.RemoveObject(other);
         }
+    }
+
+    [Fact]
+    public void ColoursWithALeadingZeroKeepSixDigits()
+    {
+        Server.World nexus = Server.AccountServer.Accounts[world.Player.Name].Online.World;
+        lock (Server.Program.Sync)
+            nexus.Broadcast(new Networking.Text { Name = "Guide", NameColor = 0x0000FF, TextColor = 0x00FF00, Message = "green" });
+
+        string line = "<color=#0000FF>Guide</color>: <color=#00FF00>green</color>\n";
+        Assert.True(Game.Until(() => Game.Find("RecentChats/0").GetComponent<TextMeshProUGUI>().text == line));
+        Assert.EndsWith(line, InputHandler.GameChat.GetComponentInChildren<Text>(true).text);
+    }
+
+    /// <summary>
+    /// A second connection, to a listener of the test's own on another loopback address, sends a
+    /// line whose three header bytes arrive in two reads.
+    /// </summary>
+    [Fact]
+    public void ALineWhoseHeaderArrivesInTwoReadsStillReachesTheChat()
+    {
+        var listener = new TcpListener(IPAddress.Parse("127.0.2.60"), 2060);
+        listener.Start();
+        string ip = CameraScript.IP;
+        CameraScript.IP = "127.0.2.60";
+        var network = new Networking.NetworkHandler(GameManager.GetInstance);
+        CameraScript.IP = ip;
+        network.BeginHandling();
+        using (TcpClient peer = listener.AcceptTcpClient())
+        {
+            byte[] frame = new byte[256];
+            int length = new Networking.Text { Name = "", TextColor = 0xFFFFFF, Message = "split" }.Write(frame);
+            peer.GetStream().Write(frame, 0, 2);
+            Thread.Sleep(300);
+            peer.GetStream().Write(frame, 2, length - 2);
+            Assert.True(Game.Until(() => Game.Find("RecentChats/0").GetComponent<TextMeshProUGUI>().text.Contains("split")));
+        }
+        network.Dispose();
+        listener.Stop();
     }
 }

@@ -30,7 +30,7 @@ namespace Networking
             Effects = (ConditionEffects)0UL;
             for (int j = 0; j < len; j++)
             {
-                Effects |= (ConditionEffects)(1 << rdr.ReadByte());
+                Effects |= (ConditionEffects)(1UL << rdr.ReadByte());
             }
             Dmg = rdr.ReadUInt16();
             Killed = rdr.ReadBoolean();
@@ -46,8 +46,8 @@ namespace Networking
         {
             wtr.Write(TargetId);
             List<byte> condHacks = new List<byte>();
-            for (byte i = 1; i < 255; i++)
-                if (((long)Effects & (1 << i)) != 0)
+            for (byte i = 0; i < 64; i++)
+                if (((ulong)Effects & (1UL << i)) != 0)
                     condHacks.Add(i);
             wtr.Write((byte)condHacks.Count);
             foreach (byte i in condHacks)

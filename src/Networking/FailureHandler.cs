@@ -46,7 +46,7 @@ namespace Networking
                 canvas.SetActive(true);
                 GameObject title = GameObject.Find("ErrorTitle");
                 title.GetComponent<UnityEngine.UI.Text>().text = info.title;
-                if (ColorUtility.TryParseHtmlString("#" + info.titleColor.ToString("X"), out Color clr))
+                if (ColorUtility.TryParseHtmlString("#" + info.titleColor.ToString("X6"), out Color clr))
                     title.GetComponent<UnityEngine.UI.Text>().color = clr;
                 GameObject.Find("ErrorText").GetComponent<UnityEngine.UI.Text>().text = info.description;
             }

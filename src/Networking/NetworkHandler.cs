@@ -86,6 +86,7 @@ namespace Networking
             incoming.Dispose();
             outgoing.Completed -= OutgoingCompleted;
             outgoing.Dispose();
+            skt.Close();
         }
 
         private void IncomingCompleted(object sender,
@@ -206,7 +207,7 @@ namespace Networking
         {
             try
             {
-                if (!skt.Connected || !(e.UserToken is IncomingToken token))
+                if (!skt.Connected || (e.BytesTransferred == 0 && e.Count > 0) || !(e.UserToken is IncomingToken token))
                 {
                     Debug.LogError($"Socket not connected");
                     return;
@@ -219,9 +220,11 @@ namespace Networking
                 switch (outgoingState)
                 {
                     case OutgoingState.ReceivingHdr:
-                        if (e.BytesTransferred < HEADER_SIZE)
+                        if (e.Offset + e.BytesTransferred < HEADER_SIZE)
                         {
-                            Debug.LogError("HDR");
+                            Debug.LogWarning("HDR");
+                            e.SetBuffer(e.Offset + e.BytesTransferred, HEADER_SIZE - e.Offset - e.BytesTransferred);
+                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
                             return;
                         }
 
@@ -235,7 +238,7 @@ namespace Networking
                         catch
                         {
                             Debug.LogError($"Packet ID not found: {e.Buffer[2]}");
-                            return;
+                            token.Packet = null;
                         }
                         outgoingState = OutgoingState.ReceivingBody;
                         e.SetBuffer(0, length);
@@ -257,12 +260,13 @@ namespace Networking
                         }
 
                         var p = token.Packet;
-                        p.Read(currHold);
+                        p?.Read(currHold);
 
                         outgoingState = OutgoingState.Processing;
                         if (skt.Connected)
                         {
-                            pendings.Enqueue(p);
+                            if (p != null)
+                                pendings.Enqueue(p);
                             outgoingState = OutgoingState.ReceivingHdr;
                             currHold = new byte[0];
                             e.SetBuffer(0, HEADER_SIZE);

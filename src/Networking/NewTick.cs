@@ -25,7 +25,7 @@ namespace Networking
             MSPT = rdr.ReadSingle();
             PlayersInWorld = rdr.ReadUInt16();
             // The element count precedes the records. A count of 0 gives an empty array, not null.
-            UpdateStatuses = new ObjectStats[rdr.ReadInt16()];
+            UpdateStatuses = new ObjectStats[rdr.ReadUInt16()];
             for (int i = 0; i < UpdateStatuses.Length; i++)
             {
                 UpdateStatuses[i] = ObjectStats.Read(rdr);

@@ -60,6 +60,8 @@ namespace Networking
             // first (key -1), then by Status. The count written is taken after filtering.
             var quests = Quests.Where(x => QuestState.QuestDict.ContainsKey(x.Type)).OrderBy(x => x.Complete ? -1 : x.Status);
             wtr.Write((byte)quests.Count());
+            if (!quests.Any())
+                return;
             foreach (var quest in quests)
             {
                 wtr.Write((byte)quest.Type);

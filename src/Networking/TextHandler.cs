@@ -25,12 +25,12 @@ namespace Networking
             StringBuilder builder = new StringBuilder(gameChatText.text);
             if (!Utils.IsNullOrWhiteSpace(packet.Name))
             {
-                builder.Append($"<color=#{packet.NameColor:X}>");
+                builder.Append($"<color=#{packet.NameColor:X6}>");
                 builder.Append(packet.Name);
                 builder.Append("</color>");
                 builder.Append(": ");
             }
-            builder.Append($"<color=#{packet.TextColor:X}>");
+            builder.Append($"<color=#{packet.TextColor:X6}>");
             builder.Append(packet.Message);
             builder.Append("</color>");
             builder.Append("\n");
