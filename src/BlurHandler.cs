@@ -31,6 +31,7 @@ public class BlurHandler : MonoBehaviour {
 
         texture.Apply();
 
+        Destroy(gameObject.GetComponent<RawImage>().texture);
         gameObject.GetComponent<RawImage>().texture = texture;
 
         Utils.SetUIAlpha(gameObject, 1f);
@@ -59,6 +60,9 @@ public class BlurHandler : MonoBehaviour {
         // the downscaled image back.
         tex.Resize(width, height);
         tex.ReadPixels(new Rect(0, 0, width, height), 0, 0, false);
+        RenderTexture rtt = RenderTexture.active;
+        RenderTexture.active = null;
+        Destroy(rtt);
     }
 
     // Yeah, this is kinda expensive but is pretty much the proper way of doing this?

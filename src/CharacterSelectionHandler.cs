@@ -42,7 +42,7 @@ public class CharacterSelectionHandler : MonoBehaviour
 
     private void Update()
     {
-        if (Input.GetAxis("Mouse ScrollWheel") != 0)
+        if (Input.GetAxis("Mouse ScrollWheel") != 0 && selections.Count > 0)
         {
             float delta = Input.GetAxis("Mouse ScrollWheel") * 150f;
 

@@ -209,9 +209,6 @@ sealed class InputHandler
 
     internal static float GetRotationDirection()
     {
-        if (Focus != typeof(Map))
-            return 0;
-
         var rotateRightKey = OptionsHandler.GetKeyCode("rotLeftKey");
 
         if (Input.GetKeyDown(rotateRightKey))
@@ -225,6 +222,11 @@ sealed class InputHandler
             eDown = true;
         else if (Input.GetKeyUp(rotateLeftKey))
             eDown = false;
+
+        // Key changes are tracked whatever has focus, so a key released in chat or the inventory
+        // stops the rotation.
+        if (Focus != typeof(Map))
+            return 0;
 
         // Returns 0 when both or neither key is held, 1 for the rotLeftKey binding alone, -1 for
         // rotRightKey alone.

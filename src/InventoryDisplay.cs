@@ -111,8 +111,7 @@ class InventoryDisplay : IDisposable
                     });
                 }
 
-                // GetKey rather than GetKeyDown sends a vault message on every frame C is held.
-                if (Input.GetKey(KeyCode.C))
+                if (Input.GetKeyDown(KeyCode.C))
                 {
                     CameraScript.CurrentNetwork.SendMessage(new InvVault
                     {

@@ -50,6 +50,7 @@ public class LoginHandler : MonoBehaviour {
                 Controller.OnLoginComplete(username, password, RememberToggle.isOn);
             }
         }
+        request.Dispose();
     }
 
     void OnError(string errorText, UnityAction callback) {

@@ -18,7 +18,7 @@ public class PartyManager : MonoBehaviour {
         currentEnabled = "";
 
         allUseButton.onClick.AddListener(() => {
-            callback();
+            callback?.Invoke();
         });
     }
     

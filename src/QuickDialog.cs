@@ -87,6 +87,7 @@ public sealed class QuickDialog : MonoBehaviour {
     // Operates similiar to Open but with an expected return message
     internal void OnResult(Networking.Result packet) {
         // The header is not set here, so it keeps the text from the last Open.
+        InputHandler.Focus = typeof(QuickDialog);
         gameObject.SetActive(true);
 
         //Convert our response from an old message to our new one in the event we need to provide multiple "transitions"

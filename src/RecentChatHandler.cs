@@ -18,6 +18,7 @@ public class RecentChatHandler : MonoBehaviour {
     static GameObject self;
 
     void Start() {
+        children.Clear();
         for (int i = 0; i < children.Capacity; i++) {
             children.Add(GetComponentsInChildren<TextMeshProUGUI>().First(x => x.gameObject.name == i.ToString()));
             data[i] = new TextData() { time = 0, owner = -1 };

@@ -17,7 +17,7 @@ public class RegisterHandler : MonoBehaviour {
     }
 
     void Update() {
-        if (gameObject.GetComponent<Image>() == null)
+        if (gameObject.GetComponent<Image>() == null || !string.IsNullOrEmpty(ErrorText.text))
             return;
 
         if (!Utils.IsNullOrWhiteSpace(UsernameField.text) && !Utils.IsNullOrWhiteSpace(PasswordField.text)) {
@@ -48,5 +48,6 @@ public class RegisterHandler : MonoBehaviour {
                 ErrorText.text = "An unknown error has occurred...";
             }
         }
+        request.Dispose();
     }
 }

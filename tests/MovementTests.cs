@@ -35,4 +35,14 @@ public class MovementTests
         lock (Server.Program.Sync)
             return Server.World.All[Server.World.NEXUS].Objects[world.Map.PlayerId].Y;
     }
+
+    [Fact]
+    public void ARotateKeyReleasedWhileTheInventoryIsOpenStopsTheRotation()
+    {
+        Game.Do("key Z", "key Q down", "wait 0.2", "key T", "key Q up", "key Escape", "wait 0.1");
+        float rotation = Map.Rotation;
+        Game.Do("wait 0.3");
+        Assert.Equal(rotation, Map.Rotation);
+        Game.Do("key Z");
+    }
 }
