@@ -102,8 +102,8 @@ internal class AnimatedEntityHandler : MonoBehaviour
     {
         while (true)
         {
-            shootStep++;
             yield return new WaitForSeconds(waitTimeMS * 0.001f);
+            shootStep++;
         }
     }
 

@@ -27,8 +27,9 @@ public class AudioHandler : MonoBehaviour
 
     private static AudioSource GetSource()
     {
-        // Null entries are skipped because pooled sources can be destroyed along with their
-        // GameObject.
+        // Pooled sources are destroyed along with their GameObject, e.g. on a scene load, so
+        // destroyed entries are dropped before they fill the pool.
+        audios.RemoveAll(x => x == null);
         var sources = audios.Where(x => x != null && !x.isPlaying);
 
         if (sources.Count() > 0)
@@ -42,9 +43,7 @@ public class AudioHandler : MonoBehaviour
                 GameObject audioPlayer = new GameObject("AudioPlayer");
                 audioPlayer.transform.SetParent(self.transform);
                 AudioSource source = audioPlayer.AddComponent<AudioSource>();
-                // New sources start at master volume only; the sfx factor is applied the next time
-                // UpdateVolume runs.
-                source.volume = PlayerPrefs.GetFloat("masterVolume", 1f);
+                source.volume = PlayerPrefs.GetFloat("masterVolume", 1f) * PlayerPrefs.GetFloat("sfxVolume", 1f);
                 audios.Add(source);
                 return source;
             }

@@ -364,6 +364,7 @@ public class Editor : MonoBehaviour {
         // Camera movement and zoom apply only when the pointer is off the UI. The zoom keeps
         // orthographicSize between 5 and 250.
         if (casts.Count == 0) {
+            tooltip.SetActive(false);
             gameObject.transform.Translate(new Vector2(Input.GetAxisRaw("Horizontal"), Input.GetAxisRaw("Vertical")));
             if (Input.GetAxis("Mouse ScrollWheel") != 0) {
                 gameObject.transform.GetComponent<Camera>().orthographicSize = Mathf.Clamp(gameObject.transform.GetComponent<Camera>().orthographicSize - Time.deltaTime * Input.GetAxis("Mouse ScrollWheel") * 2000, 5, 250);
@@ -494,6 +495,7 @@ public class Editor : MonoBehaviour {
             if (desc != null)
                 mapObjects.Add(pos, desc);
         }
+        Destroy(objectTileMap.GetTile(pos));
         if (desc != null) {
             // A fresh tile instance is made for every painted cell.
             CustomTileBase ct = (CustomTileBase)ScriptableObject.CreateInstance(typeof(CustomTileBase));
@@ -522,6 +524,7 @@ public class Editor : MonoBehaviour {
             if (region != TileRegion.None)
                 mapRegions.Add(pos, region);
         }
+        Destroy(regionTileMap.GetTile(pos));
         if (region != TileRegion.None) {
             CustomTileBase ct = (CustomTileBase)ScriptableObject.CreateInstance(typeof(CustomTileBase));
             // Region cells use the button colour at half alpha so the tiles below stay visible.
@@ -652,6 +655,7 @@ public class Editor : MonoBehaviour {
         // The existing file is moved into Backups under its creation time as a Windows file time
         // before the new one is written, so each save keeps the previous file.
         if (File.Exists(fileName)) {
+            Directory.CreateDirectory(Application.dataPath + "/Resources/Maps/Backups");
             long t = File.GetCreationTime(fileName).ToFileTime();
             File.Move(fileName, Application.dataPath + String.Format("/Resources/Maps/Backups/{0}.json", t));
         }
@@ -660,6 +664,9 @@ public class Editor : MonoBehaviour {
         File.WriteAllText(fileName, JsonConvert.SerializeObject(json, new JsonSerializerSettings() {
             NullValueHandling = NullValueHandling.Ignore
         }));
+        // A file written under a name just freed may keep the old file's creation time, which
+        // would give the next backup the same name as this one.
+        File.SetCreationTime(fileName, DateTime.Now);
     }
 }
 
@@ -670,10 +677,12 @@ internal class CustomTileBase : TileBase {
 
     internal float pixelsPerUnit = 32;
 
+    private Sprite tileSprite;
+
     public override void GetTileData(Vector3Int position, UnityEngine.Tilemaps.ITilemap tilemap, ref UnityEngine.Tilemaps.TileData tileData) {
         // Tiles without a sprite fall back to the Sprites/Blank resource, tinted by color. Region
         // tiles rely on this.
-        tileData.sprite = sprite != null ? Sprite.Create(sprite.texture, sprite.rect, new Vector2(.5f, .5f), pixelsPerUnit) : UnityEngine.Resources.Load<Sprite>("Sprites/Blank");
+        tileData.sprite = sprite != null ? (tileSprite = tileSprite ?? Sprite.Create(sprite.texture, sprite.rect, new Vector2(.5f, .5f), pixelsPerUnit)) : UnityEngine.Resources.Load<Sprite>("Sprites/Blank");
         tileData.color = color;
     }
 }

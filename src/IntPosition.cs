@@ -65,18 +65,20 @@ internal class IntPosition : IEquatable<IntPosition>
     public override bool Equals(object obj)
     {
         // Types must match exactly, so a subclass instance never equals a base instance.
-        if (obj.GetType() != GetType()) return false;
+        if (obj == null || obj.GetType() != GetType()) return false;
         return Equals((IntPosition) obj);
     }
 
     public static bool operator ==(IntPosition a, IntPosition b)
     {
+        if (a is null || b is null)
+            return a is null && b is null;
         return (a.x == b.x) && (a.y == b.y);
     }
 
     public static bool operator !=(IntPosition a, IntPosition b)
     {
-        return (a.x != b.x) || (a.y != b.y);
+        return !(a == b);
     }
 
     public static implicit operator Vector3(IntPosition v)

@@ -119,13 +119,18 @@ internal sealed class Map
         // Projectiles will be updated when created, and have forced render
         // updates, or their position will be determined solely by MoveMillis
         // which will be 0 on init
-        foreach (Wall wall in Walls.Values)
+        // The wall pass on the pool thread takes the same lock, so it changes no face flags while
+        // they are applied and its UpdateWalls is neither lost nor applied to only some walls.
+        lock (Walls)
         {
-            if (UpdateWalls)
-                wall.Update();
-            wall.Tick();
+            foreach (Wall wall in Walls.Values)
+            {
+                if (UpdateWalls)
+                    wall.Update();
+                wall.Tick();
+            }
+            UpdateWalls = false;
         }
-        UpdateWalls = false;
         foreach (SimpleEntity entity in Entities.Values)
         {
             entity.Tick();
@@ -214,7 +219,8 @@ internal sealed class Map
         }
 
         // Set only when the pass completes, so Tick applies a whole set of face flags.
-        UpdateWalls = true;
+        lock (Walls)
+            UpdateWalls = true;
     }
 
     /// <summary>

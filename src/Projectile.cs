@@ -143,7 +143,7 @@ internal sealed class Projectile : IDisposable
         
         // Only projectiles from non-player owners can hit players.
         if(!(owner is ServerPlayer))
-            foreach (Character player in manager.Map.Entities.Values.Where(x => x is ServerPlayer && HittingEntity(x)))
+            foreach (Character player in manager.Map.Entities.Values.Where(x => x is ServerPlayer && !hit.Contains(x.Id) && HittingEntity(x)))
             {
                 ParticleHandler.CreateProjectileDeathParticle(position, SpriteChild);
                 player.OnHit(this);
@@ -152,7 +152,7 @@ internal sealed class Projectile : IDisposable
                     manager.Map.RemoveProjectile(Id);
                     return;
                 }
-                hit.Add(manager.Map.Player.Id);
+                hit.Add(player.Id);
             }
 
         // Only projectiles from the local player test enemy hits and report them to the server.
@@ -195,7 +195,7 @@ internal sealed class Projectile : IDisposable
         
         if (customDesc.Wavy)
         {
-            double theta = Angle + 64 * Math.PI
+            double theta = Angle + Math.PI / 64
                                  * Math.Sin(startPhase + 6 * Math.PI *
                                      ((elapsedMSPT / 1000)));
             posX += distance * Math.Cos(theta);

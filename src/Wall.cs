@@ -422,7 +422,7 @@ internal class Wall : Entity
         // the Y position of the player's middle
 
         if (Map.Rotation >= 135 && Map.Rotation <= 225)
-            return -(int)((distanceX + 1) * 2500 - 25 * (Map.RotationSin > 0 ? -distanceX : distanceX));
+            return -(int)((distanceY + 1) * 2500 - 25 * (Map.RotationSin > 0 ? -distanceX : distanceX));
 
         // Checks if player is somewhere in the middle, and therefore we should see the wall, with
         // priority being the Y position of the wall's middle
@@ -444,6 +444,10 @@ internal class Wall : Entity
     /// </summary>
     internal void Dispose()
     {
+        UnityEngine.Object.Destroy(xRenderer.material.mainTexture);
+        UnityEngine.Object.Destroy(xRenderer.material);
+        UnityEngine.Object.Destroy(yRenderer.material.mainTexture);
+        UnityEngine.Object.Destroy(yRenderer.material);
         UnityEngine.Object.Destroy(topFace);
         UnityEngine.Object.Destroy(xFace);
         UnityEngine.Object.Destroy(yFace);

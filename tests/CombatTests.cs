@@ -38,4 +38,52 @@ public class CombatTests
         lock (Server.Program.Sync)
             return Server.World.All[Server.World.NEXUS].Objects.TryGetValue(id, out Server.WorldObject golem) ? golem.HP : 0;
     }
+
+    /// <summary>
+    /// A wavy shot, which the game data lacks, fired east from the player: its path wobbles by at
+    /// most pi/64 off its line.
+    /// </summary>
+    [Fact]
+    public void AWavyShotKeepsCloseToItsLine()
+    {
+        var start = new Position(world.Player.RenderedPosition.X, world.Player.RenderedPosition.Y);
+        world.Player.Shoot(250, new JsonItem.CustomProjectile { Name = "Magic Bolt", Speed = 20, LifeTime = 600, Wavy = true, Size = 100 }, 0f, start);
+        float drift = 0;
+        Game.Until(() =>
+        {
+            GameObject shot = Game.Find("projectile_" + world.Player.Id + "_250");
+            if (shot != null)
+                drift = System.Math.Max(drift, System.Math.Abs(shot.transform.position.y - start.Y) - 0.05f * System.Math.Abs(shot.transform.position.x - start.X));
+            return shot == null;
+        }, 2);
+        Assert.InRange(drift, 0, 0.001f);
+    }
+
+    /// <summary>
+    /// A multi-hit golem shot that rests on a second player: the hit tint fades 0.25 s after the
+    /// one hit.
+    /// </summary>
+    [Fact]
+    public void AMultiHitShotHitsAPlayerOnce()
+    {
+        Server.World nexus = Server.AccountServer.Accounts[world.Player.Name].Online.World;
+        Server.WorldObject other;
+        lock (Server.Program.Sync)
+            other = nexus.AddObject(new Server.WorldObject("Wizard", 5.5f, 5.5f));
+        try
+        {
+            Assert.True(Game.Until(() => world.Map.Entities.ContainsKey(other.Id)));
+            var golem = (Character)world.Entity("Training Golem");
+            golem.Shoot(251, new JsonItem.CustomProjectile { Name = "Golem Rock", Speed = 0, LifeTime = 1000, MultiHit = true, Size = 100 }, 0f, new Position(5.5f, 5.5f));
+            Game.Do("wait 0.1");
+            Assert.Equal(GameColors.HIT, world.Map.Entities[other.Id].SpriteChild.color);
+            Game.Do("wait 0.5");
+            Assert.Equal(Color.white, world.Map.Entities[other.Id].SpriteChild.color);
+        }
+        finally
+        {
+            lock (Server.Program.Sync)
+                nexus.RemoveObject(other);
+        }
+    }
 }

@@ -17,7 +17,8 @@ public class EditorTests
     {
         string dataPath = Application.dataPath;
         string folder = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Path.Combine(folder, "Resources", "Maps", "Backups"));
+        // No Backups folder yet: the save that first moves a file there makes it.
+        Directory.CreateDirectory(Path.Combine(folder, "Resources", "Maps"));
         Application.dataPath = folder;
         try
         {

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
 [Collection("World")]
@@ -44,5 +46,23 @@ public class MovementTests
         Game.Do("wait 0.3");
         Assert.Equal(rotation, Map.Rotation);
         Game.Do("key Z");
+    }
+
+    /// <summary>
+    /// Turned upside down, a wall higher on the map stands lower on the screen, so it is drawn in
+    /// front of the wall below it in its column.
+    /// </summary>
+    [Fact]
+    public void UpsideDownTheWallsOfAColumnSortByTheirHeight()
+    {
+        Game.Do("key Z", "key Q down");
+        Game.Until(() => Map.Rotation >= 170 && Map.Rotation <= 190, 3);
+        Game.Do("key Q up", "wait 0.1");
+        int[] column = PlayerLoop.AllGameObjects
+            .Where(go => go.layer == 10 && go.activeInHierarchy && go.GetComponent<SpriteRenderer>() != null)
+            .GroupBy(go => go.transform.position.x).First(tops => tops.Count() > 1)
+            .OrderBy(go => go.transform.position.y).Select(go => go.GetComponent<SpriteRenderer>().sortingOrder).ToArray();
+        Game.Do("key Z");
+        Assert.True(column[1] > column[0]);
     }
 }

@@ -132,4 +132,17 @@ public class TitleTests
         Assert.Equal("Editor", Game.LoadedScenes.Last());
         Assert.NotNull(Game.Find("DrawButton"));
     }
+
+    /// <summary>
+    /// A screen load destroys the pooled sound sources with the old scene; all 16 are playing here.
+    /// </summary>
+    [Fact]
+    public void SoundsStillFindASourceAfterTheScreenIsLoadedAgain()
+    {
+        for (int i = 0; i < 16; i++)
+            AudioHandler.PlaySound("PlayerHurt");
+        Game.Title();
+        AudioHandler.PlaySound("PlayerHurt");
+        Assert.NotNull(Game.Find("AudioHandler/AudioPlayer"));
+    }
 }
