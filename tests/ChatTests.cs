@@ -32,42 +32,27 @@ public class ChatTests
         Assert.EndsWith(line, InputHandler.GameChat.GetComponentInChildren<Text>(true).text);
     }
 
-    /// <summary>
-    /// A second player in the Nexus, an object of the Wizard class the server names after it.
-    /// </summary>
     [Fact]
-    public void ABlockedPlayersLinesNoLongerReachRecentChatOrTheLog()
+    public void ABlockedPlayersLinesNoLongerReachRecentChatOrTheLog() => world.WithSecondWizard((nexus, other) =>
     {
-        Server.World nexus = Server.AccountServer.Accounts[world.Player.Name].Online.World;
-        Server.WorldObject other;
-        lock (Server.Program.Sync)
-            other = nexus.AddObject(new Server.WorldObject("Wizard", 5.5f, 5.5f));
         void Say(string message)
         {
             lock (Server.Program.Sync)
                 nexus.Broadcast(new Networking.Text { Name = "Wizard", ObjectId = other.Id, NameColor = 0xFFD700, TextColor = 0xFFFFFF, Message = message });
         }
         string Log() => InputHandler.GameChat.GetComponentInChildren<Text>(true).text;
-        try
-        {
-            Say("first");
-            Assert.True(Game.Until(() => Game.Find("RecentChats/0").GetComponent<TextMeshProUGUI>().text.Contains("first")));
-            Game.Do("key LeftControl down", "click RecentChats/0", "key LeftControl up", "click BlockButton");
-            Assert.True(Game.Until(() => Log().Contains("Wizard has been blocked")));
+        Say("first");
+        Assert.True(Game.Until(() => Game.Find("RecentChats/0").GetComponent<TextMeshProUGUI>().text.Contains("first")));
+        Game.Do("key LeftControl down", "click RecentChats/0", "key LeftControl up", "click BlockButton");
+        Assert.True(Game.Until(() => Log().Contains("Wizard has been blocked")));
 
-            // Sent before the player's own line, so it has been handled once that one is shown.
-            Say("second");
-            Game.Do("key Return", "type ChatInput mine", "key Return");
-            Assert.True(Game.Until(() => Log().Contains("mine")));
-            Assert.DoesNotContain("second", Log());
-            Assert.DoesNotContain(Enumerable.Range(0, 5), i => Game.Find("RecentChats/" + i).GetComponent<TextMeshProUGUI>().text.Contains("second"));
-        }
-        finally
-        {
-            lock (Server.Program.Sync)
-                nexus.RemoveObject(other);
-        }
-    }
+        // Sent before the player's own line, so it has been handled once that one is shown.
+        Say("second");
+        Game.Do("key Return", "type ChatInput mine", "key Return");
+        Assert.True(Game.Until(() => Log().Contains("mine")));
+        Assert.DoesNotContain("second", Log());
+        Assert.DoesNotContain(Enumerable.Range(0, 5), i => Game.Find("RecentChats/" + i).GetComponent<TextMeshProUGUI>().text.Contains("second"));
+    });
 
     [Fact]
     public void ColoursWithALeadingZeroKeepSixDigits()

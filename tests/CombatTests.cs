@@ -64,26 +64,14 @@ public class CombatTests
     /// one hit.
     /// </summary>
     [Fact]
-    public void AMultiHitShotHitsAPlayerOnce()
+    public void AMultiHitShotHitsAPlayerOnce() => world.WithSecondWizard((_, other) =>
     {
-        Server.World nexus = Server.AccountServer.Accounts[world.Player.Name].Online.World;
-        Server.WorldObject other;
-        lock (Server.Program.Sync)
-            other = nexus.AddObject(new Server.WorldObject("Wizard", 5.5f, 5.5f));
-        try
-        {
-            Assert.True(Game.Until(() => world.Map.Entities.ContainsKey(other.Id)));
-            var golem = (Character)world.Entity("Training Golem");
-            golem.Shoot(251, new JsonItem.CustomProjectile { Name = "Golem Rock", Speed = 0, LifeTime = 1000, MultiHit = true, Size = 100 }, 0f, new Position(5.5f, 5.5f));
-            Game.Do("wait 0.1");
-            Assert.Equal(GameColors.HIT, world.Map.Entities[other.Id].SpriteChild.color);
-            Game.Do("wait 0.5");
-            Assert.Equal(Color.white, world.Map.Entities[other.Id].SpriteChild.color);
-        }
-        finally
-        {
-            lock (Server.Program.Sync)
-                nexus.RemoveObject(other);
-        }
-    }
+        Assert.True(Game.Until(() => world.Map.Entities.ContainsKey(other.Id)));
+        var golem = (Character)world.Entity("Training Golem");
+        golem.Shoot(251, new JsonItem.CustomProjectile { Name = "Golem Rock", Speed = 0, LifeTime = 1000, MultiHit = true, Size = 100 }, 0f, new Position(5.5f, 5.5f));
+        Game.Do("wait 0.1");
+        Assert.Equal(GameColors.HIT, world.Map.Entities[other.Id].SpriteChild.color);
+        Game.Do("wait 0.5");
+        Assert.Equal(Color.white, world.Map.Entities[other.Id].SpriteChild.color);
+    });
 }

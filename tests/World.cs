@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -26,4 +27,25 @@ public class World
     }
 
     internal SimpleEntity Entity(string name) => Map.Entities.Values.FirstOrDefault(entity => entity.ObjectDesc.Name == name);
+
+    /// <summary>
+    /// Runs a test with a second player at (5.5, 5.5) in the player's world, an object of the
+    /// Wizard class the server names after it, and takes it away afterwards.
+    /// </summary>
+    internal void WithSecondWizard(Action<Server.World, Server.WorldObject> test)
+    {
+        Server.World world = Server.AccountServer.Accounts[Player.Name].Online.World;
+        Server.WorldObject wizard;
+        lock (Server.Program.Sync)
+            wizard = world.AddObject(new Server.WorldObject("Wizard", 5.5f, 5.5f));
+        try
+        {
+            test(world, wizard);
+        }
+        finally
+        {
+            lock (Server.Program.Sync)
+                world.RemoveObject(wizard);
+        }
+    }
 }
