@@ -24,7 +24,7 @@ public class FPS : MonoBehaviour
         style.normal.textColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
         float msec = deltaTime * 1000.0f;
         float fps = 1.0f / deltaTime;
-        string text = string.Format("Client: {0:0.0} ms ({1:0.} fps) Server: {2:0.0} ms ({3:0.} tps)", msec, fps, Networking.NewTickHandler.MPST, Networking.NewTickHandler.TPS);
+        string text = string.Format("Client: {0:0.0} ms ({1:0.} fps) Server: {2:0.0} ms ({3:0.} tps)", msec, fps, Networking.NewTickHandler.MSPT, Networking.NewTickHandler.TPS);
         GUI.Label(rect, text, style);
     }
 }

@@ -126,14 +126,14 @@ namespace Networking
                           where packetBase.IsAssignableFrom(x) && x != packetBase &&
                           !x.IsAbstract && packetBase.IsAssignableFrom(x)
                           select x;
-            int num = 0;
+            int count = 0;
             foreach (var i in packets)
             {
                 var p = (Message)Activator.CreateInstance(i);
-                num++;
+                count++;
                 Packets.Add(p.ID, p);
             }
-            UnityEngine.Debug.Log("Packets: " + num);
+            UnityEngine.Debug.Log("Packets: " + count);
         }
 
         internal abstract Message CreateInstance();
@@ -160,7 +160,7 @@ namespace Networking
             strm.Dispose();
             wtr.Dispose();
 
-            MemoryStream strm2 = new MemoryStream(buff, 0, body.Length + 3);
+            MemoryStream strm2 = new MemoryStream(buff, 0, body.Length + NetworkHandler.HEADER_SIZE);
             wtr = new NWriter(strm2);
             // The length counts only the body, not the 3 header bytes.
             wtr.Write((ushort)body.Length);
@@ -168,7 +168,7 @@ namespace Networking
             wtr.Write(body);
             strm2.Dispose();
             wtr.Dispose();
-            return body.Length + 3;
+            return body.Length + NetworkHandler.HEADER_SIZE;
         }
 
         /// <summary>

@@ -17,15 +17,15 @@ namespace Networking
         /// </summary>
         internal static void Init()
         {
-            int num = 0;
+            int count = 0;
             foreach (var i in typeof(Message).Assembly.GetTypes())
                 if (typeof(IMessage).IsAssignableFrom(i) && !i.IsAbstract && !i.IsInterface)
                 {
-                    var entity = (IMessage)Activator.CreateInstance(i);
-                    num++;
-                    Handlers.Add(entity.ID, entity);
+                    var handler = (IMessage)Activator.CreateInstance(i);
+                    count++;
+                    Handlers.Add(handler.ID, handler);
                 }
-            Debug.Log("Handlers: " + num);
+            Debug.Log("Handlers: " + count);
         }
     }
 

@@ -21,14 +21,14 @@ namespace Networking
             new ConcurrentQueue<Message>();
 
         internal readonly object sendLock = new object();
-        internal SocketAsyncEventArgs incoming = new SocketAsyncEventArgs();
-        internal byte[] incomingBuff = new byte[BUFFER_SIZE];
-
-        private IncomingStage incomingState;
         internal SocketAsyncEventArgs outgoing = new SocketAsyncEventArgs();
-
         internal byte[] outgoingBuff = new byte[BUFFER_SIZE];
-        private OutgoingState outgoingState;
+
+        private OutgoingStage outgoingState;
+        internal SocketAsyncEventArgs incoming = new SocketAsyncEventArgs();
+
+        internal byte[] incomingBuff = new byte[BUFFER_SIZE];
+        private IncomingState incomingState;
 
         internal NetworkHandler(GameManager manager)
         {
@@ -57,17 +57,17 @@ namespace Networking
             skt.NoDelay = true;
             skt.UseOnlyOverlappedIO = true;
 
-            incoming.Completed += IncomingCompleted;
-            incoming.UserToken = new OutgoingToken();
-            incoming.SetBuffer(incomingBuff, 0, BUFFER_SIZE);
-
             outgoing.Completed += OutgoingCompleted;
-            outgoing.UserToken = new IncomingToken();
+            outgoing.UserToken = new OutgoingToken();
             outgoing.SetBuffer(outgoingBuff, 0, BUFFER_SIZE);
 
-            outgoingState = OutgoingState.ReceivingHdr;
-            outgoing.SetBuffer(0, HEADER_SIZE);
-            if (!skt.ReceiveAsync(outgoing)) OutgoingCompleted(this, outgoing);
+            incoming.Completed += IncomingCompleted;
+            incoming.UserToken = new IncomingToken();
+            incoming.SetBuffer(incomingBuff, 0, BUFFER_SIZE);
+
+            incomingState = IncomingState.ReceivingHdr;
+            incoming.SetBuffer(0, HEADER_SIZE);
+            if (!skt.ReceiveAsync(incoming)) IncomingCompleted(this, incoming);
         }
 
         internal void OnError(Exception ex)
@@ -77,19 +77,19 @@ namespace Networking
 
         internal void SendMessage(Message msg)
         {
-            IncomingMessage(msg);
+            OutgoingMessage(msg);
         }
 
         public void Dispose()
         {
-            incoming.Completed -= IncomingCompleted;
-            incoming.Dispose();
             outgoing.Completed -= OutgoingCompleted;
             outgoing.Dispose();
+            incoming.Completed -= IncomingCompleted;
+            incoming.Dispose();
             skt.Close();
         }
 
-        private void IncomingCompleted(object sender,
+        private void OutgoingCompleted(object sender,
             SocketAsyncEventArgs e)
         {
             try
@@ -101,26 +101,26 @@ namespace Networking
                     return;
                 }
 
-                switch (incomingState)
+                switch (outgoingState)
                 {
-                    case IncomingStage.Ready:
-                        var length = token.Packet.Write(incomingBuff);
-                        incomingState = IncomingStage.Sending;
+                    case OutgoingStage.Ready:
+                        var length = token.Packet.Write(outgoingBuff);
+                        outgoingState = OutgoingStage.Sending;
                         e.SetBuffer(0, length);
                         if (!skt.Connected)
                             return;
-                        if (!skt.SendAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => IncomingCompleted(this, e));
+                        if (!skt.SendAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
                         break;
-                    case IncomingStage.Sending:
+                    case OutgoingStage.Sending:
                         token.Packet = null;
-                        if (IncomingMessage(e, true) && token.Packet != null)
+                        if (OutgoingMessage(e, true) && token.Packet != null)
                         {
-                            length = token.Packet.Write(incomingBuff);
-                            incomingState = IncomingStage.Sending;
+                            length = token.Packet.Write(outgoingBuff);
+                            outgoingState = OutgoingStage.Sending;
                             e.SetBuffer(0, length);
                             if (!skt.Connected)
                                 return;
-                            if (!skt.SendAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => IncomingCompleted(this, e));
+                            if (!skt.SendAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
                         }
                         break;
                 }
@@ -132,13 +132,13 @@ namespace Networking
             }
         }
 
-        private bool IncomingMessage(SocketAsyncEventArgs e,
+        private bool OutgoingMessage(SocketAsyncEventArgs e,
             bool ignoreSending)
         {
             lock (sendLock)
             {
-                if (incomingState == IncomingStage.Ready ||
-                    (!ignoreSending && incomingState == IncomingStage.Sending))
+                if (outgoingState == OutgoingStage.Ready ||
+                    (!ignoreSending && outgoingState == OutgoingStage.Sending))
                 {
                     return false;
                 }
@@ -147,46 +147,46 @@ namespace Networking
                     e.UserToken is OutgoingToken token)
                 {
                     token.Packet = packet;
-                    incomingState = IncomingStage.Ready;
+                    outgoingState = OutgoingStage.Ready;
                     return true;
                 }
                 else
                 {
-                    incomingState = IncomingStage.Awaiting;
+                    outgoingState = OutgoingStage.Awaiting;
                     return false;
                 }
             }
         }
 
-        public void IncomingMessage(Message msg)
+        public void OutgoingMessage(Message msg)
         {
             if (!skt.Connected)
                 return;
 
             pendingPackets.Enqueue(msg);
 
-            if (IncomingMessage(incoming, false))
+            if (OutgoingMessage(outgoing, false))
             {
-                if (incoming.UserToken is OutgoingToken token && 
+                if (outgoing.UserToken is OutgoingToken token && 
                     token.Packet != null)
                 {
-                    var length = token.Packet.Write(incomingBuff);
-                    incomingState = IncomingStage.Sending;
-                    incoming.SetBuffer(incomingBuff, 0, length);
-                    if (!skt.SendAsync(incoming))
+                    var length = token.Packet.Write(outgoingBuff);
+                    outgoingState = OutgoingStage.Sending;
+                    outgoing.SetBuffer(outgoingBuff, 0, length);
+                    if (!skt.SendAsync(outgoing))
                     {
-                        IncomingCompleted(this, incoming);
+                        OutgoingCompleted(this, outgoing);
                     }
                 }
             }
         }
 
-        public void IncomingMessage(IEnumerable<Message> msgs)
+        public void OutgoingMessage(IEnumerable<Message> msgs)
         {
             if (!skt.Connected)
                 return;
             foreach (var i in msgs)
-                IncomingMessage(i);
+                OutgoingMessage(i);
         }
 
         private class IncomingToken
@@ -202,7 +202,7 @@ namespace Networking
 
         private byte[] currHold = new byte[0];
 
-        private void OutgoingCompleted(object sender,
+        private void IncomingCompleted(object sender,
             SocketAsyncEventArgs e)
         {
             try
@@ -217,14 +217,14 @@ namespace Networking
                     throw new SocketException((int) e.SocketError);
 
 
-                switch (outgoingState)
+                switch (incomingState)
                 {
-                    case OutgoingState.ReceivingHdr:
+                    case IncomingState.ReceivingHdr:
                         if (e.Offset + e.BytesTransferred < HEADER_SIZE)
                         {
                             Debug.LogWarning("HDR");
                             e.SetBuffer(e.Offset + e.BytesTransferred, HEADER_SIZE - e.Offset - e.BytesTransferred);
-                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
+                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => IncomingCompleted(this, e));
                             return;
                         }
 
@@ -240,11 +240,11 @@ namespace Networking
                             Debug.LogError($"Packet ID not found: {e.Buffer[2]}");
                             token.Packet = null;
                         }
-                        outgoingState = OutgoingState.ReceivingBody;
+                        incomingState = IncomingState.ReceivingBody;
                         e.SetBuffer(0, length);
-                        if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
+                        if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => IncomingCompleted(this, e));
                         break;
-                    case OutgoingState.ReceivingBody:
+                    case IncomingState.ReceivingBody:
                         var next = new byte[currHold.Length + e.BytesTransferred];
                         
                         Array.Copy(currHold, next, currHold.Length);
@@ -255,22 +255,22 @@ namespace Networking
                         {
                             Debug.LogWarning("BODY");
                             e.SetBuffer(0, token.Length - currHold.Length);
-                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
+                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => IncomingCompleted(this, e));
                             return;
                         }
 
                         var p = token.Packet;
                         p?.Read(currHold);
 
-                        outgoingState = OutgoingState.Processing;
+                        incomingState = IncomingState.Processing;
                         if (skt.Connected)
                         {
                             if (p != null)
                                 pendings.Enqueue(p);
-                            outgoingState = OutgoingState.ReceivingHdr;
+                            incomingState = IncomingState.ReceivingHdr;
                             currHold = new byte[0];
                             e.SetBuffer(0, HEADER_SIZE);
-                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => OutgoingCompleted(this, e));
+                            if (!skt.ReceiveAsync(e)) System.Threading.ThreadPool.QueueUserWorkItem(_ => IncomingCompleted(this, e));
                         }
                         break;
                     default:
@@ -284,14 +284,14 @@ namespace Networking
             }
         }
 
-        private enum IncomingStage
+        private enum OutgoingStage
         {
             Awaiting,
             Ready,
             Sending
         }
 
-        private enum OutgoingState
+        private enum IncomingState
         {
             Awaiting,
             ReceivingHdr,

@@ -5,14 +5,14 @@ namespace Networking
 {
     internal class NewTickHandler : MessageHandlers<NewTick>
     {
-        internal static float MPST;
+        internal static float MSPT;
         internal static float TPS;
         public override Message.MessageID ID => Message.MessageID.NEWTICK;
 
         protected override void HandlePacket(NewTick packet,
             GameManager manager)
         {
-            MPST = packet.MSPT;
+            MSPT = packet.MSPT;
             TPS = packet.TPS;
             Map.CurrentPlayers = packet.PlayersInWorld;
             DiscordController.GetInstance.OnNewTick(packet);

@@ -29,8 +29,8 @@ namespace core.models
                 throw new InvalidDataException("Compressed data is missing its length prefix.");
 
             var output = new MemoryStream();
-            var offset = BitConverter.ToInt32(gzBuffer, 0);
-            if (offset < 0)
+            var originalLength = BitConverter.ToInt32(gzBuffer, 0);
+            if (originalLength < 0)
                 throw new InvalidDataException("Compressed data has an invalid length prefix.");
             output.Write(gzBuffer, 4, gzBuffer.Length - 4);
 
@@ -38,18 +38,18 @@ namespace core.models
             output.Position = 0;
             using (var stream = new GZipStream(output, CompressionMode.Decompress, true))
             {
-                var chunk = new byte[Math.Min(offset, 4096)];
-                while (result.Length < offset)
+                var chunk = new byte[Math.Min(originalLength, 4096)];
+                while (result.Length < originalLength)
                 {
                     var count = stream.Read(chunk, 0,
-                        (int) Math.Min(chunk.Length, offset - result.Length));
+                        (int) Math.Min(chunk.Length, originalLength - result.Length));
                     if (count == 0)
                         break;
                     result.Write(chunk, 0, count);
                 }
             }
 
-            if (result.Length < offset)
+            if (result.Length < originalLength)
                 throw new InvalidDataException("Compressed data is shorter than its length prefix.");
             
             return result.ToArray();
