@@ -141,7 +141,7 @@ internal class Character : SimpleEntity
         yield return new WaitForSeconds(0.1f);
         if (this is Player)
         {
-            ParticleHandler.CreatePlayerSpawnProjectile(RenderedPosition);
+            ParticleHandler.CreatePlayerSpawnParticle(RenderedPosition);
         }
 
         while(SpriteChild.transform.localScale.y <= Size / 100f)
@@ -221,13 +221,13 @@ internal class Character : SimpleEntity
     /// <param name="angle"></param>
     internal virtual void Shoot(byte bulletId, JsonItem.CustomProjectile customDesc, float angle, Position customPosition)
     {   
-        Projectile cs = new Projectile(this, bulletId, customDesc, angle, customPosition);
-        Manager.Map.AddProjectile(cs.Id, cs);
+        Projectile projectile = new Projectile(this, bulletId, customDesc, angle, customPosition);
+        Manager.Map.AddProjectile(projectile.Id, projectile);
 
         if (animation != null)
         {
             // Stored in 0 to 2π so the animation handler sees a non-negative angle.
-            animation.lastShotAngle = ConvertToPositiveRad(cs.Angle);
+            animation.lastShotAngle = ConvertToPositiveRad(projectile.Angle);
             if (this is ServerPlayer serverPlayer)
             {
                 // Server players hold the shot pose for their weapon cooldown plus 50; others use
@@ -303,11 +303,11 @@ internal class Character : SimpleEntity
     /// Animates damage text into scaling animation
     /// </summary>
     /// <param name="child">transform child of damage text</param>
-    /// <param name="desiredPosition">desiredPosition</param>
-    internal static void AnimateDamageTextScale(Transform child, Vector2 desiredPosition)
+    /// <param name="desiredScale">desiredScale</param>
+    internal static void AnimateDamageTextScale(Transform child, Vector2 desiredScale)
     {
-        var ySpeedMultiplier = desiredPosition.y - child.localScale.y;
-        var xSpeedMultiplier = desiredPosition.x - child.localScale.x;
+        var ySpeedMultiplier = desiredScale.y - child.localScale.y;
+        var xSpeedMultiplier = desiredScale.x - child.localScale.x;
         child.localScale = new Vector3(child.localScale.x + xSpeedMultiplier * 7.5f * Time.deltaTime, child.localScale.y + ySpeedMultiplier * 7.5f * Time.deltaTime, 0);
     }
 

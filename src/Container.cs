@@ -17,7 +17,7 @@ internal sealed class Container : Character, System.IDisposable, IContainer
         for (int i = 0; i < stat.Stats.Length; i++)
         {
             object value = stat.Stats[i].Value;
-            StatsType key = (StatsType)stat.Stats[i].Key;
+            StatsType key = stat.Stats[i].Key;
 
             switch (key)
             {

@@ -212,13 +212,13 @@ public class Editor : MonoBehaviour {
             bt.AddComponent<Image>().rectTransform.sizeDelta = new Vector2(34, 34);
             tiles.Add(bt);
 
-            GameObject b = new GameObject("Image") { transform = { parent = bt.transform } };
-            b.MoveLocal(Vector3.zero);
-            b.SetScale(Vector3.one);
+            GameObject icon = new GameObject("Image") { transform = { parent = bt.transform } };
+            icon.MoveLocal(Vector3.zero);
+            icon.SetScale(Vector3.one);
             // The ground tile is stamped at the origin only to read its rendered sprite for the
             // button. The cell is cleared again after the loop.
             groundTileMap.SetTile(Vector3Int.zero, tile.Textures[0]);
-            Image bi = b.AddComponent<Image>();
+            Image bi = icon.AddComponent<Image>();
             bi.sprite = groundTileMap.GetSprite(Vector3Int.zero);
             bi.rectTransform.sizeDelta = new Vector2(32, 32);
             bi.raycastTarget = false;
@@ -226,7 +226,7 @@ public class Editor : MonoBehaviour {
         groundTileMap.SetTile(Vector3Int.zero, null);
 
         i = 0;
-        foreach (var tile in data.betterObjects.Values) {
+        foreach (var tile in data.objectsByName.Values) {
             GameObject bt = new GameObject(tile.Name);
             bt.transform.parent = GameObject.Find("ObjectContent").transform;
             bt.MoveLocal(i % 3 == 0 ? -40 : i % 3 == 1 ? 0 : 40, 164 - (i / 3) * 40, 0);
@@ -235,10 +235,10 @@ public class Editor : MonoBehaviour {
             bt.AddComponent<Image>().rectTransform.sizeDelta = new Vector2(34, 34);
             objects.Add(bt);
 
-            GameObject b = new GameObject("Image") { transform = { parent = bt.transform } };
-            b.MoveLocal(Vector3.zero);
-            b.SetScale(Vector3.one);
-            Image bi = b.AddComponent<Image>();
+            GameObject icon = new GameObject("Image") { transform = { parent = bt.transform } };
+            icon.MoveLocal(Vector3.zero);
+            icon.SetScale(Vector3.one);
+            Image bi = icon.AddComponent<Image>();
             bi.sprite = tile.Textures[0];
             bi.rectTransform.sizeDelta = new Vector2(32, 32);
             bi.raycastTarget = false;
@@ -253,20 +253,20 @@ public class Editor : MonoBehaviour {
             bt.MoveLocal(i % 3 == 0 ? -40 : i % 3 == 1 ? 0 : 40, 164 - (i / 3) * 40, 0);
             i++;
             bt.SetScale(Vector3.one);
-            Image b2 = bt.AddComponent<Image>();
-            b2.rectTransform.sizeDelta = new Vector2(34, 34);
+            Image image = bt.AddComponent<Image>();
+            image.rectTransform.sizeDelta = new Vector2(34, 34);
             regions.Add(bt);
 
-            GameObject b = new GameObject("Image") { transform = { parent = bt.transform } };
-            b.MoveLocal(Vector3.zero);
-            b.SetScale(Vector3.one);
-            b2 = b.AddComponent<Image>();
+            GameObject icon = new GameObject("Image") { transform = { parent = bt.transform } };
+            icon.MoveLocal(Vector3.zero);
+            icon.SetScale(Vector3.one);
+            image = icon.AddComponent<Image>();
             // Region colours are random in every session. They are kept in regionColors so that
             // map cells match their buttons.
-            b2.color = UnityEngine.Random.ColorHSV(0f, 1f, 1f, 1f, 0.5f, 1f);
-            b2.rectTransform.sizeDelta = new Vector2(32, 32);
-            b2.raycastTarget = false;
-            regionColors.Add(treg, b2.color);
+            image.color = UnityEngine.Random.ColorHSV(0f, 1f, 1f, 1f, 0.5f, 1f);
+            image.rectTransform.sizeDelta = new Vector2(32, 32);
+            image.raycastTarget = false;
+            regionColors.Add(treg, image.color);
         }
 
         currentType = List.Ground;
@@ -295,7 +295,7 @@ public class Editor : MonoBehaviour {
                         break;
                     case List.Object:
                         if (selected != null)
-                            SetObject(posg, data.betterObjects[selected]);
+                            SetObject(posg, data.objectsByName[selected]);
                         break;
                     case List.Region:
                         if (selected != null)
@@ -374,23 +374,23 @@ public class Editor : MonoBehaviour {
 
     public void OnSearchChanged() {
         int i = 0;
-        foreach (var objectType in GetCurrentList()) {
+        foreach (var button in GetCurrentList()) {
             // Region buttons keep an empty search string. Any non-blank search text therefore
             // hides all of them, and blank text shows all of them.
             string toSearch = String.Empty;
             switch (currentType) {
                 case List.Ground:
-                    toSearch = data.tiles[objectType.name.UShortParseFast()].Name;
+                    toSearch = data.tiles[button.name.UShortParseFast()].Name;
                     break;
                 case List.Object:
-                    toSearch = objectType.name;
+                    toSearch = button.name;
                     break;
             }
-            objectType.SetActive(toSearch.ToLower().Contains(SearchField.text.ToLower()) || SearchField.text.IsNullOrWhiteSpace());
+            button.SetActive(toSearch.ToLower().Contains(SearchField.text.ToLower()) || SearchField.text.IsNullOrWhiteSpace());
             // Visible buttons are repacked into the three-column grid so that filtered results
             // have no gaps.
-            if (objectType.activeSelf) {
-                objectType.MoveLocal(i % 3 == 0 ? -40 : i % 3 == 1 ? 0 : 40, 164 - ((i / 3) * 40), 0);
+            if (button.activeSelf) {
+                button.MoveLocal(i % 3 == 0 ? -40 : i % 3 == 1 ? 0 : 40, 164 - ((i / 3) * 40), 0);
                 i++;
             }
         }
@@ -528,8 +528,7 @@ public class Editor : MonoBehaviour {
         if (region != TileRegion.None) {
             CustomTileBase ct = (CustomTileBase)ScriptableObject.CreateInstance(typeof(CustomTileBase));
             // Region cells use the button colour at half alpha so the tiles below stay visible.
-            Color treg = new Color(regionColors[region].r, regionColors[region].g, regionColors[region].b, 0.5f);
-            ct.color = treg;
+            ct.color = new Color(regionColors[region].r, regionColors[region].g, regionColors[region].b, 0.5f);
             ct.name = region.ToString();
             regionTileMap.SetTile(pos, null);
             regionTileMap.SetTile(pos, ct);
@@ -551,8 +550,8 @@ public class Editor : MonoBehaviour {
         Json_dat json = JsonConvert.DeserializeObject<Json_dat>(File.ReadAllText(Application.dataPath + "/Resources/Maps/Current.json"));
         byte[] data = ZlibStream.UncompressBuffer(json.data);
         Dictionary<short, TerrainTile> dict = new Dictionary<short, TerrainTile>();
-        for (int y = 0; y < json.dict.Length; y++) {
-            Loc loc = json.dict[y];
+        for (int i = 0; i < json.dict.Length; i++) {
+            Loc loc = json.dict[i];
             // Save omits null fields, so a missing ground means the cell had no ground tile.
             if (loc.ground == null)
                 loc.ground = "Nothing";
@@ -562,7 +561,7 @@ public class Editor : MonoBehaviour {
                 this.data.id2type_tile.TryGetValue(loc.ground, out tileType);
             }
             // Keys are the entry's position in json.dict, which is what the cell indices refer to.
-            dict[(short)y] = new TerrainTile {
+            dict[(short)i] = new TerrainTile {
                 TileId = tileType,
                 TileObj = loc.obj?.id ?? String.Empty,
                 Name = loc.obj?.name ?? String.Empty,
@@ -584,8 +583,8 @@ public class Editor : MonoBehaviour {
                     if (this.data.tiles[mapTiles[x, y].TileId].Name != "Nothing") {
                         SetTile(new Vector3Int(x, y, 0), this.data.tiles[mapTiles[x, y].TileId]);
                     }
-                    if (mapTiles[x, y].TileObj != null && this.data.betterObjects.ContainsKey(mapTiles[x, y].TileObj)) {
-                        SetObject(new Vector3Int(x, y, 0), this.data.betterObjects[mapTiles[x, y].TileObj]);
+                    if (mapTiles[x, y].TileObj != null && this.data.objectsByName.ContainsKey(mapTiles[x, y].TileObj)) {
+                        SetObject(new Vector3Int(x, y, 0), this.data.objectsByName[mapTiles[x, y].TileObj]);
                     }
                     if (mapTiles[x, y].Region != TileRegion.None) {
                         SetRegion(new Vector3Int(x, y, 0), mapTiles[x, y].Region);
@@ -620,8 +619,8 @@ public class Editor : MonoBehaviour {
         json.height = r.height;
 
         var dat = new List<Loc>();
-        MemoryStream stanky = new MemoryStream();
-        NWriter wmStanky = new NWriter(stanky);
+        MemoryStream cellStream = new MemoryStream();
+        NWriter cellWriter = new NWriter(cellStream);
         for (int y = r.yMin; y < r.yMax; y++) {
             for (int x = r.xMin; x < r.xMax; x++) {
                 Loc loc = new Loc();
@@ -645,11 +644,11 @@ public class Editor : MonoBehaviour {
                     dat.Add(loc);
                 // IndexOf scans the whole list for every cell, so saving slows as the number of
                 // distinct combinations grows.
-                wmStanky.Write((short)dat.IndexOf(loc));
+                cellWriter.Write((short)dat.IndexOf(loc));
             }
         }
         json.dict = dat.ToArray();
-        json.data = ZlibStream.CompressBuffer(stanky.ToArray());
+        json.data = ZlibStream.CompressBuffer(cellStream.ToArray());
 
         var fileName = Application.dataPath + "/Resources/Maps/Current.json";
         // The existing file is moved into Backups under its creation time as a Windows file time

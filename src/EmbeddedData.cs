@@ -17,7 +17,7 @@ internal class EmbeddedData
     [System.Obsolete]
     internal readonly Dictionary<string, ushort> id2type_object;
 
-    internal readonly Dictionary<string, ObjectDescription> betterObjects;
+    internal readonly Dictionary<string, ObjectDescription> objectsByName;
 
     [System.Obsolete]
     internal readonly Dictionary<ushort, ObjectDescription> objects;
@@ -75,7 +75,7 @@ internal class EmbeddedData
 
         id2type_object = new Dictionary<string, ushort>();
         objects = new Dictionary<ushort, ObjectDescription>();
-        betterObjects = new Dictionary<string, ObjectDescription>();
+        objectsByName = new Dictionary<string, ObjectDescription>();
         if (OBJECTJSON != null)
         {
             AddObjects(JsonConvert.DeserializeObject<ObjectData>(OBJECTJSON).data);
@@ -125,7 +125,7 @@ internal class EmbeddedData
 
     void AddObjects(List<ObjectDescription> data)
     {
-        // Object type ids come from list order as well; betterObjects is keyed by name, so a later
+        // Object type ids come from list order as well; objectsByName is keyed by name, so a later
         // duplicate replaces an earlier one.
         for (ushort i = 0; i < data.Count; i++)
         {
@@ -133,7 +133,7 @@ internal class EmbeddedData
             desc.ObjectType = i;
             desc.PostInitialization(this);
             id2type_object[desc.Name] = desc.ObjectType;
-            betterObjects[desc.Name] = desc;
+            objectsByName[desc.Name] = desc;
             objects[desc.ObjectType] = desc;
         }
     }

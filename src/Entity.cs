@@ -39,7 +39,7 @@ internal class Entity : IDisposable
         for (int i = 0; i < stat.Stats.Length; i++)
         {
             object value = stat.Stats[i].Value;
-            StatsType key = (StatsType)stat.Stats[i].Key;
+            StatsType key = stat.Stats[i].Key;
 
             switch (key)
             {

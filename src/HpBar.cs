@@ -43,7 +43,7 @@ internal class HpBar
             outlineImage.gameObject.SetActive(true);
         }
 
-        float percent = (float)owner.HP / (float)owner.MaxHP;
+        float percent = (float)owner.HP / owner.MaxHP;
 
         // Colour bands: at least half is green, a quarter up to half is orange, and below a
         // quarter is red.

@@ -14,12 +14,12 @@ internal class Item
     /// <summary>
     /// Base items are compared by ObjectType only. All other fields must match exactly.
     /// </summary>
-    internal bool Equals(Item dat2)
+    internal bool Equals(Item other)
     {
-        return BaseItem.ObjectType == dat2.BaseItem.ObjectType &&
-            Soulbound == dat2.Soulbound && XP == dat2.XP &&
-            Level == dat2.Level && Name == dat2.Name &&
-            Effect == dat2.Effect;
+        return BaseItem.ObjectType == other.BaseItem.ObjectType &&
+            Soulbound == other.Soulbound && XP == other.XP &&
+            Level == other.Level && Name == other.Name &&
+            Effect == other.Effect;
     }
 
     /// <summary>
@@ -37,8 +37,8 @@ internal class Item
         while (rdr.BaseStream.Position != rdr.BaseStream.Length)
         {
             i++;
-            var slot = rdr.ReadUInt16();
-            if (slot == 0)
+            var objectType = rdr.ReadUInt16();
+            if (objectType == 0)
             {
                 ret[i] = null;
                 continue;
@@ -46,7 +46,7 @@ internal class Item
 
             ret[i] = new Item
             {
-                BaseItem = gameData.Items[slot],
+                BaseItem = gameData.Items[objectType],
                 Soulbound = rdr.ReadBoolean(),
                 XP = rdr.ReadUInt16(),
                 Level = rdr.ReadByte(),

@@ -80,7 +80,7 @@ public class ObjectDescription
         Textures = new List<Sprite>();
         // With a single frame, any animated, random or cycle type is replaced by
         // TEXTURETYPE_FIRST.
-        if (Texture.Index.Count == 1) Texture.Type = 0;
+        if (Texture.Index.Count == 1) Texture.Type = TextureData.TEXTURETYPE_FIRST;
         for (int i = 0; i < Texture.Index.Count; i++)
             Textures.Add(embedded.GetSprite(Texture.File, Texture.Index[i]));
 

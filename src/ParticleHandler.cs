@@ -122,7 +122,7 @@ internal sealed class ParticleHandler : MonoBehaviour
         activeSystems.Add(particle);
     }
 
-    internal static void CreatePlayerSpawnProjectile(Position pos)
+    internal static void CreatePlayerSpawnParticle(Position pos)
     {
         var particle = LoadParticle("PlayerSpawnParticle");
 

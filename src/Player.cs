@@ -42,7 +42,7 @@ internal sealed class Player : ServerPlayer, IContainer
         for (int i = 0; i < stat.Stats.Length; i++)
         {
             var value = stat.Stats[i].Value;
-            switch ((StatsType) stat.Stats[i].Key)
+            switch (stat.Stats[i].Key)
             {
                 case StatsType.MaximumMP:
                     MaxMP = (int) value;
@@ -105,8 +105,8 @@ internal sealed class Player : ServerPlayer, IContainer
 
         // Centres the spread on the aim angle: 3 shots with a 10-degree gap start 10 degrees
         // before the aim.
-        float arcOffset = (float) (angle - Inventory[0].BaseItem.ArcGap * Mathf.Deg2Rad *
-                                   ((Inventory[0].BaseItem.Shots - 1) / 2f));
+        float arcOffset = angle - Inventory[0].BaseItem.ArcGap * Mathf.Deg2Rad *
+                           ((Inventory[0].BaseItem.Shots - 1) / 2f);
         for (int i = 0; i < Inventory[0].BaseItem.Shots; i++)
         {
             CameraScript.CurrentNetwork.SendMessage(new Networking.PlayerShoot()

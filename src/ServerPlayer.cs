@@ -32,58 +32,58 @@ internal class ServerPlayer : Character, IDisposable, IContainer
         for (int i = 0; i < stat.Stats.Length; i++)
         {
             var value = stat.Stats[i].Value;
-            switch ((int)stat.Stats[i].Key)
+            switch (stat.Stats[i].Key)
             {
-                case (int)StatsType.Inventory:
+                case StatsType.Inventory:
                     Inventory = Item.Read(value, Manager.GameData);
                     break;
-                case (int)StatsType.Attack:
+                case StatsType.Attack:
                     PlayerStats[3] = (int)value;
                     break;
-                case (int)StatsType.AttackBoost:
+                case StatsType.AttackBoost:
                     Boosts[3] = (int)value;
                     break;
-                case (int)StatsType.Defense:
+                case StatsType.Defense:
                     PlayerStats[2] = (int)value;
                     break;
-                case (int)StatsType.DefenseBoost:
+                case StatsType.DefenseBoost:
                     Boosts[2] = (int)value;
                     break;
-                case (int)StatsType.Dexterity:
+                case StatsType.Dexterity:
                     PlayerStats[7] = (int)value;
                     break;
-                case (int)StatsType.DexterityBoost:
+                case StatsType.DexterityBoost:
                     Boosts[7] = (int)value;
                     break;
-                case (int)StatsType.Speed:
+                case StatsType.Speed:
                     PlayerStats[4] = (int)value;
                     break;
-                case (int)StatsType.SpeedBoost:
+                case StatsType.SpeedBoost:
                     Boosts[4] = (int)value;
                     break;
-                case (int)StatsType.Health:
+                case StatsType.Health:
                     PlayerStats[0] = (int)value;
                     break;
-                case (int)StatsType.HealthBoost:
+                case StatsType.HealthBoost:
                     Boosts[0] = (int)value;
                     break;
-                case (int)StatsType.MP:
+                case StatsType.MP:
                     // Slot 1 takes current MP, while its boost comes from MaximumMPBoost.
                     PlayerStats[1] = (int)value;
                     break;
-                case (int)StatsType.MaximumMPBoost:
+                case StatsType.MaximumMPBoost:
                     Boosts[1] = (int)value;
                     break;
-                case (int)StatsType.Vitality:
+                case StatsType.Vitality:
                     PlayerStats[5] = (int)value;
                     break;
-                case (int)StatsType.VitalityBoost:
+                case StatsType.VitalityBoost:
                     Boosts[5] = (int)value;
                     break;
-                case (int)StatsType.Wisdom:
+                case StatsType.Wisdom:
                     PlayerStats[6] = (int)value;
                     break;
-                case (int)StatsType.WisdomBoost:
+                case StatsType.WisdomBoost:
                     Boosts[6] = (int)value;
                     break;
                 default:

@@ -7,8 +7,8 @@ internal static class StatUtils
     {
         HP = 0,
         MP = 1,
-        ATK = 2,
-        DEF = 3,
+        DEF = 2,
+        ATK = 3,
         SPD = 4,
         VIT = 5,
         WIS = 6,
@@ -25,7 +25,7 @@ internal static class StatUtils
 
     internal static float GetAttackFrequency(this ServerPlayer player)
     {
-        return MIN_ATTACK_FREQ + (GetStats(player, 7) / 75f) * (MAX_ATTACK_FREQ - MIN_ATTACK_FREQ);
+        return MIN_ATTACK_FREQ + (GetStats(player, (int)PlayerStats.DEX) / 75f) * (MAX_ATTACK_FREQ - MIN_ATTACK_FREQ);
     }
 
     internal static float GetShootCooldown(this ServerPlayer player, Item item)
@@ -37,6 +37,6 @@ internal static class StatUtils
 
     internal static float GetSpeed(this ServerPlayer player)
     {
-        return 8f + (GetStats(player, 4) / 8f);
+        return 8f + (GetStats(player, (int)PlayerStats.SPD) / 8f);
     }
 }
