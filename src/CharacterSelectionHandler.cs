@@ -135,28 +135,28 @@ public class CharacterSelectionHandler : MonoBehaviour
 
     private void AddCreateButton(int index, float moveAmount)
     {
-        GameObject createButtonObj2 = new GameObject("CreateCharacterButton" + index);
-        RectTransform create2Transform = createButtonObj2.AddComponent<RectTransform>();
-        create2Transform.SetParent(SelectionsMask.transform);
-        create2Transform.anchorMin = new Vector2(0.5f, 1f);
-        create2Transform.anchorMax = new Vector2(0.5f, 1f);
-        create2Transform.sizeDelta = new Vector2(500, 44);
+        GameObject createButtonObj = new GameObject("CreateCharacterButton" + index);
+        RectTransform createTransform = createButtonObj.AddComponent<RectTransform>();
+        createTransform.SetParent(SelectionsMask.transform);
+        createTransform.anchorMin = new Vector2(0.5f, 1f);
+        createTransform.anchorMax = new Vector2(0.5f, 1f);
+        createTransform.sizeDelta = new Vector2(500, 44);
 
         if(selections.Count > 0)
-            create2Transform.position = new Vector2(selections.Last().transform.position.x, selections.Last().transform.position.y - moveAmount);
-        else create2Transform.anchoredPosition = new Vector2(0, index * -50 - DISTANCE_FROM_HEADER);
+            createTransform.position = new Vector2(selections.Last().transform.position.x, selections.Last().transform.position.y - moveAmount);
+        else createTransform.anchoredPosition = new Vector2(0, index * -50 - DISTANCE_FROM_HEADER);
 
-        Image background2 = createButtonObj2.AddComponent<Image>();
-        background2.type = Image.Type.Sliced;
-        background2.sprite = CharacterBackground;
+        Image background = createButtonObj.AddComponent<Image>();
+        background.type = Image.Type.Sliced;
+        background.sprite = CharacterBackground;
 
-        Button createButton2 = createButtonObj2.AddComponent<Button>();
-        createButton2.onClick.AddListener(() => Controller.SwipeRightTo(CharacterCreationCanvas));
-        createButton2.onClick.AddListener(() => AudioHandler.PlaySound("Fantasy/Special Click 03", 0.33f));
-        createButton2.colors = BuyCharacterSlotButton.GetComponent<Button>().colors;
+        Button createButton = createButtonObj.AddComponent<Button>();
+        createButton.onClick.AddListener(() => Controller.SwipeRightTo(CharacterCreationCanvas));
+        createButton.onClick.AddListener(() => AudioHandler.PlaySound("Fantasy/Special Click 03", 0.33f));
+        createButton.colors = BuyCharacterSlotButton.GetComponent<Button>().colors;
 
         GameObject textGameObject = new GameObject("text");
-        textGameObject.transform.SetParent(createButtonObj2.transform);
+        textGameObject.transform.SetParent(createButtonObj.transform);
         textGameObject.transform.localPosition = new Vector2(0f, 0f);
         Text text = textGameObject.AddComponent<Text>();
         GameFonts.Configure(
@@ -167,8 +167,8 @@ public class CharacterSelectionHandler : MonoBehaviour
         (textGameObject.transform as RectTransform).sizeDelta = new Vector2(250, 20);
         text.text = "Create Character";
 
-        GameObjectUtils.SetScale(createButtonObj2, 1f, 1f, 0f);
-        selections.Add(createButtonObj2);
+        GameObjectUtils.SetScale(createButtonObj, 1f, 1f, 0f);
+        selections.Add(createButtonObj);
         BuyCharacterSlotButton.transform.position = new Vector2(selections.Last().transform.position.x, selections.Last().transform.position.y - moveAmount);
     }
 

@@ -91,11 +91,11 @@ public sealed class ChatTooltipHandler : MonoBehaviour {
             PointerEventData pointer = new PointerEventData(EventSystem.current) {
                 position = Input.mousePosition
             };
-            List<RaycastResult> raycaster = new List<RaycastResult>();
+            List<RaycastResult> results = new List<RaycastResult>();
 
-            EventSystem.current.RaycastAll(pointer, raycaster);
+            EventSystem.current.RaycastAll(pointer, results);
             // Matches by name, so a hit on a child with another name still counts as outside.
-            foreach (RaycastResult r in raycaster)
+            foreach (RaycastResult r in results)
                 if (r.gameObject.name.Equals(gameObject.name))
                     return;
 

@@ -122,12 +122,12 @@ class EquipmentDisplay : IDisposable
 
             // While the inventory is open only containers are offered; portals and blacksmiths are
             // skipped.
-            var th = self.Manager.Map.GetNearbyEntities(self, 1).Where(entity => entity is Container);
+            var containers = self.Manager.Map.GetNearbyEntities(self, 1).Where(entity => entity is Container);
 
-            if (th.Count() > 0)
+            if (containers.Count() > 0)
             {
                 background.gameObject.AnimateSizeDelta(new Vector2(370, 335));
-                PartyManager.TryContainer(th.First());
+                PartyManager.TryContainer(containers.First());
             }
         }
         else

@@ -43,7 +43,7 @@ public sealed class EquipmentTooltipHandler : MonoBehaviour {
             switch (icon.gameObject.name) {
                 case "LevelProgressBar":
                     (icon.transform as RectTransform).sizeDelta = new Vector2(
-                        Mathf.Clamp(((float)item.XP / ((50f + ((item.Level - 1f) * 100f)))) * (395f), 0, 395f),
+                        Mathf.Clamp((item.XP / ((50f + ((item.Level - 1f) * 100f)))) * (395f), 0, 395f),
                         (icon.transform as RectTransform).sizeDelta.y);
                     break;
                 case "Divider":

@@ -129,13 +129,13 @@ internal sealed class GenericInventory : MonoBehaviour
             return;
         }
 
-        PointerEventData PointerData = new PointerEventData(EventSystem.current)
+        PointerEventData pointerData = new PointerEventData(EventSystem.current)
         {
             position = Input.mousePosition
         };
 
         List<RaycastResult> raycastResults = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(PointerData, raycastResults);
+        EventSystem.current.RaycastAll(pointerData, raycastResults);
 
         // Only this inventory's slot backgrounds are handled, so hits on other UI elements are
         // ignored.

@@ -209,18 +209,18 @@ sealed class InputHandler
 
     internal static float GetRotationDirection()
     {
-        var rotateRightKey = OptionsHandler.GetKeyCode("rotLeftKey");
-
-        if (Input.GetKeyDown(rotateRightKey))
-            qDown = true;
-        else if (Input.GetKeyUp(rotateRightKey))
-            qDown = false;
-
-        var rotateLeftKey = OptionsHandler.GetKeyCode("rotRightKey");
+        var rotateLeftKey = OptionsHandler.GetKeyCode("rotLeftKey");
 
         if (Input.GetKeyDown(rotateLeftKey))
-            eDown = true;
+            qDown = true;
         else if (Input.GetKeyUp(rotateLeftKey))
+            qDown = false;
+
+        var rotateRightKey = OptionsHandler.GetKeyCode("rotRightKey");
+
+        if (Input.GetKeyDown(rotateRightKey))
+            eDown = true;
+        else if (Input.GetKeyUp(rotateRightKey))
             eDown = false;
 
         // Key changes are tracked whatever has focus, so a key released in chat or the inventory

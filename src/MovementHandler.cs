@@ -31,33 +31,33 @@ internal class MovementHandler
         
         if (InputHandler.GetHorizontalMovement() != 0)
         {
-            var offsetTime = InputHandler.GetHorizontalMovement() * speed * Time.deltaTime;
-            float multi = offsetTime > 0 ? 1 : -1;
-            offsetTime = Math.Abs(offsetTime);
+            var distance = InputHandler.GetHorizontalMovement() * speed * Time.deltaTime;
+            float multi = distance > 0 ? 1 : -1;
+            distance = Math.Abs(distance);
             // Movement is applied in 0.05-unit steps so a fast frame cannot jump past a wall; the
             // first blocked step stops the loop and only the leftover is tried.
-            while (offsetTime > 0.05f)
+            while (distance > 0.05f)
             {
-                offsetTime -= 0.05f;
+                distance -= 0.05f;
                 if(!TryTranslate(new Vector2(0.05f*multi, 0)))
                     break;
             }
             // The remainder is under 0.05, e.g. 0.13 becomes two steps of 0.05 and then 0.03.
-            TryTranslate(new Vector2(multi*offsetTime, 0));
+            TryTranslate(new Vector2(multi*distance, 0));
         }
         
         if (InputHandler.GetVerticalMovement() != 0)
         {
-            var offsetTime = InputHandler.GetVerticalMovement() * speed * Time.deltaTime;
-            float multi = offsetTime > 0 ? 1 : -1;
-            offsetTime = Math.Abs(offsetTime);
-            while (offsetTime > 0.05f)
+            var distance = InputHandler.GetVerticalMovement() * speed * Time.deltaTime;
+            float multi = distance > 0 ? 1 : -1;
+            distance = Math.Abs(distance);
+            while (distance > 0.05f)
             {
-                offsetTime -= 0.05f;
+                distance -= 0.05f;
                 if(!TryTranslate(new Vector2(0, 0.05f*multi)))
                     break;
             }
-            TryTranslate(new Vector2(0, multi*offsetTime));
+            TryTranslate(new Vector2(0, multi*distance));
         }
 
         

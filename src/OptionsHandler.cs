@@ -122,9 +122,9 @@ public class OptionsHandler : MonoBehaviour {
     void OptionClicked(Option option, GameObject obj) {
         AudioHandler.PlaySound("Fantasy/Special Click 03", 0.33f);
         if (option.type == "bool") {
-            bool flag = ToggleOption(option.internalName);
-            obj.GetComponentsInChildren<Text>().First(x => x.gameObject.name == "OptionLineValue").text = flag ? "Enabled" : "Disabled";
-            obj.GetComponentInChildren<Image>().color = flag ? Color.green : Color.red;
+            bool isEnabled = ToggleOption(option.internalName);
+            obj.GetComponentsInChildren<Text>().First(x => x.gameObject.name == "OptionLineValue").text = isEnabled ? "Enabled" : "Disabled";
+            obj.GetComponentInChildren<Image>().color = isEnabled ? Color.green : Color.red;
         } else if (option.type == "key") {
             if (currentKeyOption != null) {
                 Option previous = currentKeyOption.Item1;

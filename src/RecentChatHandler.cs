@@ -39,18 +39,18 @@ public class RecentChatHandler : MonoBehaviour {
             var pointer = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
             var results = new List<RaycastResult>();
             EventSystem.current.RaycastAll(pointer, results);
-            foreach (var i in results.Where(x => children.ConvertAll(y => y.gameObject).Contains(x.gameObject))) {
-                var tmp = i.gameObject.GetComponent<TextMeshProUGUI>();
-                long refId = data[children.IndexOf(tmp)].owner;
-                if (!GameManager.GetInstance.Map.Entities.TryGetValue(refId, out var en)) {
+            foreach (var result in results.Where(x => children.ConvertAll(y => y.gameObject).Contains(x.gameObject))) {
+                var line = result.gameObject.GetComponent<TextMeshProUGUI>();
+                long refId = data[children.IndexOf(line)].owner;
+                if (!GameManager.GetInstance.Map.Entities.TryGetValue(refId, out var entity)) {
                     break;
                 }
 
-                if (!(en is ServerPlayer)) {
+                if (!(entity is ServerPlayer)) {
                     return;
                 }
 
-                ChatTooltipHandler.GetInstance.Enable(en as ServerPlayer);
+                ChatTooltipHandler.GetInstance.Enable(entity as ServerPlayer);
             }
         }
     }

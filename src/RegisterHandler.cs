@@ -13,7 +13,7 @@ public class RegisterHandler : MonoBehaviour {
     public void OnRegisterRequest() {
         ErrorText.text = string.Empty;
 
-        StartCoroutine(GetText());
+        StartCoroutine(SendRegisterRequest());
     }
 
     void Update() {
@@ -27,7 +27,7 @@ public class RegisterHandler : MonoBehaviour {
         }
     }
 
-    IEnumerator GetText() {
+    IEnumerator SendRegisterRequest() {
         UnityWebRequest request = UnityWebRequest.Get("http://" + CameraScript.IP + ":3000/account/register?username=" + UnityWebRequest.EscapeURL(UsernameField.text) +
                                                       "&password=" + Utils.GetHashSha256(PasswordField.text, UsernameField.text.ToUpperInvariant()));
         yield return request.SendWebRequest();

@@ -11,8 +11,8 @@ public class StarRandomizer : MonoBehaviour {
         for (int i = 0; i < 40; i++) {
             for (int j = 0; j < 40; j++) {
                 if (r.Next(0, 10) == 0) {
-                    var sputnik = gameObject.GetComponent<Tilemap>();
-                    sputnik.SetTile(new Vector3Int(i, j, 0), Tile[r.Next(0, Tile.Length)]);
+                    var tilemap = gameObject.GetComponent<Tilemap>();
+                    tilemap.SetTile(new Vector3Int(i, j, 0), Tile[r.Next(0, Tile.Length)]);
                 }
             }
         }

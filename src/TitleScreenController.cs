@@ -30,7 +30,7 @@ public class TitleScreenController : MonoBehaviour
     internal bool Moving;
     private readonly Dictionary<TitleScreenCanvas, List<Vector3>> ComponentOrigins = new Dictionary<TitleScreenCanvas, List<Vector3>>();
 
-    private readonly Dictionary<Canvas, TitleScreenCanvas> classToEnum = new Dictionary<Canvas, TitleScreenCanvas>();
+    private readonly Dictionary<Canvas, TitleScreenCanvas> canvasToEnum = new Dictionary<Canvas, TitleScreenCanvas>();
 
     private Dictionary<TitleScreenCanvas, Canvas> enumToCanvas;
     private float SPAWN_DISTANCE => Screen.width + 200;
@@ -52,7 +52,7 @@ public class TitleScreenController : MonoBehaviour
 
         foreach (KeyValuePair<TitleScreenCanvas, Canvas> entry in enumToCanvas)
         {
-            classToEnum.Add(entry.Value, entry.Key);
+            canvasToEnum.Add(entry.Value, entry.Key);
             ComponentOrigins.Add(entry.Key, GetMovables(entry.Value).ToList().ConvertAll(x => x.position));
         }
 
@@ -100,17 +100,17 @@ public class TitleScreenController : MonoBehaviour
     public void OnRegisterComplete(string username, string password)
     {
         SwipeRightTo(LoginCanvas);
-        LoginHandler componentInChildren = LoginCanvas.GetComponentInChildren<LoginHandler>();
-        componentInChildren.UsernameField.text = username;
-        componentInChildren.PasswordField.text = password;
+        LoginHandler loginHandler = LoginCanvas.GetComponentInChildren<LoginHandler>();
+        loginHandler.UsernameField.text = username;
+        loginHandler.PasswordField.text = password;
     }
 
     public void OnPlay()
     {
         if (!Utils.IsNullOrWhiteSpace(PlayerPrefs.GetString("validUsername", string.Empty)))
         {
-            LoginHandler componentInChildren = LoginCanvas.GetComponentInChildren<LoginHandler>(true);
-            StartCoroutine(componentInChildren.SendLoginRequest(PlayerPrefs.GetString("validUsername"), PlayerPrefs.GetString("validPassword"), delegate
+            LoginHandler loginHandler = LoginCanvas.GetComponentInChildren<LoginHandler>(true);
+            StartCoroutine(loginHandler.SendLoginRequest(PlayerPrefs.GetString("validUsername"), PlayerPrefs.GetString("validPassword"), delegate
             {
                 SwipeRightTo(LoginCanvas);
             }));
@@ -142,14 +142,14 @@ public class TitleScreenController : MonoBehaviour
 
     private void MoveTo(Canvas canvas, int dir)
     {
-        TitleScreenCanvas titleScreenCanvas = classToEnum[canvas];
+        TitleScreenCanvas titleScreenCanvas = canvasToEnum[canvas];
         canvas.gameObject.SetActive(true);
         MovingTo = titleScreenCanvas;
-        List<Vector3> components = ComponentOrigins[titleScreenCanvas];
-        Transform[] componentsInChildren = GetMovables(canvas).ToArray();
-        for (int i = 0; i < components.Count; i++)
+        List<Vector3> origins = ComponentOrigins[titleScreenCanvas];
+        Transform[] movables = GetMovables(canvas).ToArray();
+        for (int i = 0; i < origins.Count; i++)
         {
-            componentsInChildren[i].position = new Vector2(components[i].x + dir * SPAWN_DISTANCE, components[i].y);
+            movables[i].position = new Vector2(origins[i].x + dir * SPAWN_DISTANCE, origins[i].y);
         }
     }
 
@@ -176,8 +176,7 @@ public class TitleScreenController : MonoBehaviour
 
     private Vector2 GetAnchor(TitleScreenCanvas canvas)
     {
-        List<Vector3> list = ComponentOrigins[canvas];
-        return list.First();
+        return ComponentOrigins[canvas].First();
     }
 
     private void SetActive(bool active, Canvas ignore = null)
