@@ -120,9 +120,9 @@ internal sealed class Projectile : IDisposable
     
     internal void Tick()
     {
-        var elapsedMSPT = (Time.time - beginTime) * 1000;
+        var elapsedMs = (Time.time - beginTime) * 1000;
         // LifeTime is in milliseconds, and elapsed time is converted to match.
-        if (elapsedMSPT > customDesc.LifeTime)
+        if (elapsedMs > customDesc.LifeTime)
         {
             ParticleHandler.CreateProjectileDeathParticle(position, SpriteChild);
             manager.Map.RemoveProjectile(Id);
@@ -130,7 +130,7 @@ internal sealed class Projectile : IDisposable
         }
 
         Child.transform.Rotate(0, 0, desc.RotateSpeed * 10 * Time.deltaTime);
-        position = GetPosition(elapsedMSPT);
+        position = GetPosition(elapsedMs);
         RenderPosition();
         
         // Any impassable tile kills the projectile right away.
@@ -183,12 +183,12 @@ internal sealed class Projectile : IDisposable
         return (Math.Abs(entity.RenderedPosition.X - position.X) <= HitRadius && Math.Abs(entity.RenderedPosition.Y - position.Y) <= HitRadius);
     }
     
-    private Position GetPosition(double elapsedMSPT)
+    private Position GetPosition(double elapsedMs)
     {
         double posX = beginPosition.X;
         double posY = beginPosition.Y;
         // Speed is in tenths of a unit per second: a speed of 100 travels 10 units per second.
-        double distance = (elapsedMSPT / 1000) * (customDesc.Speed / 10);
+        double distance = (elapsedMs / 1000) * (customDesc.Speed / 10);
 
         // Odd and even ids start in opposite phase, so paired shots mirror each other.
         double startPhase = Id.Item2 % 2 == 0 ? 0 : Math.PI;
@@ -197,7 +197,7 @@ internal sealed class Projectile : IDisposable
         {
             double theta = Angle + Math.PI / 64
                                  * Math.Sin(startPhase + 6 * Math.PI *
-                                     ((elapsedMSPT / 1000)));
+                                     ((elapsedMs / 1000)));
             posX += distance * Math.Cos(theta);
             posY += distance * Math.Sin(theta);
         }
@@ -205,7 +205,7 @@ internal sealed class Projectile : IDisposable
         {
             // Traces one figure-eight loop over the projectile's lifetime; the id bits flip each
             // axis.
-            double t = ((elapsedMSPT / customDesc.LifeTime) * 2 * Math.PI);
+            double t = ((elapsedMs / customDesc.LifeTime) * 2 * Math.PI);
             double x = Math.Sin(t) * (Id.Item2 % 2 != 0 ? 1 : -1);
             double y = Math.Sin(t * 2) * (Id.Item2 % 4 < 2 ? 1 : -1);
 
@@ -238,7 +238,7 @@ internal sealed class Projectile : IDisposable
             {
                 // Sideways sine offset, perpendicular to the direction of travel.
                 double deflection = customDesc.Amplitude *
-                                    Math.Sin(startPhase + (elapsedMSPT / customDesc.LifeTime) *
+                                    Math.Sin(startPhase + (elapsedMs / customDesc.LifeTime) *
                                              customDesc.Frequency * 2 * Math.PI);
                 posX += deflection * Math.Cos(Angle + Math.PI / 2);
                 posY += deflection * Math.Sin(Angle + Math.PI / 2);

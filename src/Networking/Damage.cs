@@ -45,12 +45,12 @@ namespace Networking
         protected override void Write(NWriter wtr)
         {
             wtr.Write(TargetId);
-            List<byte> condHacks = new List<byte>();
+            List<byte> effectIndices = new List<byte>();
             for (byte i = 0; i < 64; i++)
                 if (((ulong)Effects & (1UL << i)) != 0)
-                    condHacks.Add(i);
-            wtr.Write((byte)condHacks.Count);
-            foreach (byte i in condHacks)
+                    effectIndices.Add(i);
+            wtr.Write((byte)effectIndices.Count);
+            foreach (byte i in effectIndices)
                 wtr.Write(i);
             wtr.Write(Dmg);
             wtr.Write(Killed);
