@@ -19,8 +19,8 @@ public class LootBagTests
     /// </summary>
     private void WalkTo(float y)
     {
-        for (int i = 0; i < 60 && System.Math.Abs(world.Player.Position.Y - y) > 0.3f; i++)
-            Game.Do((world.Player.Position.Y < y ? "key W" : "key S") + (System.Math.Abs(world.Player.Position.Y - y) > 1 ? " 0.1" : string.Empty));
+        for (int i = 0; i < 60 && System.Math.Abs(world.Player.RenderedPosition.Y - y) > 0.3f; i++)
+            Game.Do((world.Player.RenderedPosition.Y < y ? "key W" : "key S") + (System.Math.Abs(world.Player.RenderedPosition.Y - y) > 1 ? " 0.1" : string.Empty));
     }
 
     [Fact]
@@ -29,7 +29,7 @@ public class LootBagTests
         Assert.True(Game.Until(() => Bag()?.Inventory != null, 15));
         Container bag = Bag();
         WalkTo(15.5f);
-        Game.Do("wait 0.3");
+        Assert.True(Game.Until(() => PartyManager.currentEnabled == "Container"));
 
         for (int i = 0; i < 8; i++)
         {
